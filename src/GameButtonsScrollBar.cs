@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using lannebex.domain;
-using lannebex.cms;
 using UnityEngine;
 using UnityEngine.UI;
 

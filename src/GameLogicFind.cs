@@ -232,7 +232,7 @@ public class GameLogicFind : MonoBehaviour
                         ActivateSelectedItems(itemName);
                     }
                 }
-                else if (addWordResult == TextPanelWorker.AddWordResult.WasRemoved)
+                else if (addWordResult == TextPanelWorker.AddWordResult.Ignored)
                     index++; // index in the selectedItems count
             } while (addWordResult != TextPanelWorker.AddWordResult.NoFreeSpace && index < selectedItems.Count);
         }

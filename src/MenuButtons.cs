@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
 using Fabric.Answers;
 using lannebex.domain;
-using lannebex.cms;
 using SmartLocalization;
 using System.Collections;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using lannebex.domain;
-using lannebex.services.interfaces;
 
 /// <summary>
 /// Cross-promotion panel: hides the game canvases while open, restores them on close, and sends

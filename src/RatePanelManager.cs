@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using SmartLocalization;
 using System.Collections;
 using lannebex.domain;
-using lannebex.cms;
 
 /// <summary>
 /// Rate prompt: fills localized texts, blocks other clicks while open and sends the player to the

@@ -1,5 +1,4 @@
 using lannebex.domain;
-using lannebex.cms;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,6 +4,7 @@ using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using lannebex.domain;
 
 /// <summary>
 /// Setup Loadscreen Scene Manager.

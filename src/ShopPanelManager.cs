@@ -72,7 +72,7 @@ public class ShopPanelManager : MonoBehaviour
 
 	    // setup shopItems
 		int itemID = 0;
-		List<NortevikProduct> Products = AppController.Instance.nortevikPurchasing.configuredIaps;
+		NortevikProduct[] Products = AppController.Instance.nortevikPurchasing.configuredIaps;
 	    foreach (NortevikProduct product in Products) {
 			SetupItem(shopItemsList[itemID++], false, product);
 	    }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using lannebex.core;
 using lannebex.domain;
-using lannebex.model;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
