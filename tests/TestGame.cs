@@ -74,5 +74,9 @@ public static class TestGame
         return s;
     }
 
+    /// <summary>Sets a private inspector field, as the editor does.</summary>
+    public static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+
     public static void NoExceptions() => Assert.True(UnityHost.Exceptions.Count == 0, string.Join("\n", UnityHost.Exceptions));
 }

@@ -355,7 +355,7 @@ namespace UnityEngine
                 foreach (var e in list) nl.Add(CopyValue(e, map, depth + 1));
                 return nl;
             }
-            if (v is Events.UnityEvent ev) return ev.Copy();
+            if (v is Events.UnityEvent ev) return ev.Copy(o2 => map.TryGetValue(o2, out var m2) ? m2 : o2);
             if (t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
             {
                 var n = Activator.CreateInstance(t);

@@ -20,7 +20,16 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => listeners.Clear();
         public int ListenerCount => listeners.Count;
         public void Invoke() { foreach (var l in listeners.ToList()) Engine.Call(() => { l(); return null; }); }
-        internal UnityEvent Copy() { var e = (UnityEvent)Activator.CreateInstance(GetType()); e.listeners.AddRange(listeners); return e; }
+        /// <summary>Instantiate's copy: a listener on a copied object calls that object's copy, as a
+        /// persistent listener does in Unity.</summary>
+        internal UnityEvent Copy(Func<Object, Object> remap)
+        {
+            var e = (UnityEvent)Activator.CreateInstance(GetType());
+            foreach (var l in listeners)
+                e.listeners.Add(l.Target is Object t && remap(t) is Object copy && !ReferenceEquals(copy, t)
+                    ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), copy, l.Method) : l);
+            return e;
+        }
     }
 }
 

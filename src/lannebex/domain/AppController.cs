@@ -504,6 +504,13 @@ namespace lannebex.domain
         void Update()
         {
             checkAndroidButtonsPress();
+
+            // The press point and the pointer's movement since the press, read by the random-tap
+            // counting of the game logics.
+            if (Input.GetButtonDown("Fire1"))
+                mouseDownPosition = Input.mousePosition;
+            if (Input.GetButton("Fire1"))
+                summaryTouchMoving = Vector3.Distance(Input.mousePosition, mouseDownPosition);
         }
 
         private void onProcessAuthentication(bool success)

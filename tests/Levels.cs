@@ -1,0 +1,133 @@
+// What a level's scene and its prefabs hold, built in code for the tests: the level canvas with the
+// items under their touch catcher, the GUI panel with the task panel, the score holder, the black
+// screen, the game buttons, the end screen and the stand, and the GameController.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Level
+{
+    public GameObject GameController, LevelCanvas, Items, GuiCanvas, TextPanel, Black, EndScreen, Stand, Buttons, HintButton;
+    public Text Score, Multi, Scope;
+    public readonly List<GameObject> ItemObjects = new List<GameObject>();
+
+    public T Logic<T>() where T : Component => GameController.GetComponent<T>();
+    public GameObject Item(string name) => ItemObjects.First(i => i && i.name == name);
+    public TextPanelWorker Panel => TextPanel.GetComponent<TextPanelWorker>();
+
+    /// <summary>Builds the level's objects; call inside a scene builder. items: (name, sprite).</summary>
+    public static Level Build(Type logic, params (string name, string sprite)[] items)
+    {
+        var l = new Level();
+        new GameObject("Main Camera", typeof(Camera));
+
+        l.LevelCanvas = TestGame.Canvas("LevelCanvas");
+        l.LevelCanvas.AddComponent<ScrollRect>();
+        var levelPanel = Stretch(TestGame.UI("LevelPanel", l.LevelCanvas, typeof(Image)));
+        var catcher = Stretch(TestGame.UI("TouchCatcher", levelPanel, typeof(Image)));
+        l.Items = Stretch(TestGame.UI("Items", catcher));
+        var popUp = UnityHost.Prefab("PopUpScore", typeof(RectTransform), typeof(Text), typeof(AddToScoreScript));
+        for (int i = 0; i < items.Length; i++)
+        {
+            var item = TestGame.UI(items[i].name, l.Items, new Vector2(-300 + 120 * (i % 6), 150 - 120 * (i / 6)), new Vector2(80, 80),
+                typeof(Image), typeof(Button), typeof(CanvasGroup), typeof(Outline), typeof(PickItem));
+            item.GetComponent<Image>().sprite = TestGame.Sprite(items[i].sprite);
+            item.GetComponent<Button>().interactable = false;
+            item.GetComponent<CanvasGroup>().blocksRaycasts = false;
+            var pick = item.GetComponent<PickItem>();
+            pick.popUpScorePrefab = popUp;
+            item.GetComponent<Button>().onClick.AddListener(pick.Pick);
+            l.ItemObjects.Add(item);
+        }
+
+        l.GuiCanvas = TestGame.Canvas("GuiCanvas");
+        l.GuiCanvas.GetComponent<Canvas>().sortingOrder = 1;
+        var guiPanel = TestGame.UI("GuiPanel", l.GuiCanvas, new Vector2(0, -310), new Vector2(1024, 143), typeof(Image));
+        l.Scope = TestGame.Label(TestGame.UI("Scope", guiPanel, new Vector2(400, 0), new Vector2(60, 60), typeof(Image), typeof(Button)));
+        l.HintButton = TestGame.UI("Hint", guiPanel, new Vector2(-450, 0), new Vector2(60, 60), typeof(Image), typeof(Button));
+        var timer = TestGame.Label(l.HintButton, "timer");
+        l.TextPanel = TestGame.UI("TextPanel", guiPanel, new Vector2(0, -40), new Vector2(700, 100), typeof(Text), typeof(TextPanelWorker));
+        var resizer = guiPanel.AddComponent<GUIPanelResizer>();
+        resizer.ScopeButton = l.Scope.transform.parent.gameObject;
+        resizer.HintButton = l.HintButton;
+        resizer.TextPanel = l.TextPanel;
+        l.Panel.TextPrefab = TaskEntryPrefab();
+
+        var holder = TestGame.UI("holder", l.GuiCanvas, new Vector2(400, 330), new Vector2(200, 60));
+        l.Score = TestGame.Label(holder, "Score");
+        l.Multi = TestGame.Label(holder, "Multi");
+        l.Black = Stretch(TestGame.UI("black", l.GuiCanvas, typeof(Image)));
+        l.Black.SetActive(false);
+
+        l.Buttons = TestGame.UI("GameButtons", l.GuiCanvas);
+        var buttons = l.Buttons.AddComponent<GameButtonsPanel>();
+        buttons.activityIndicator = TestGame.UI("activityIndicator", l.Buttons);
+        buttons.activityIndicator.SetActive(false);
+        buttons.photoHintBG = TestGame.UI("PhotoHintBG", l.GuiCanvas, typeof(Image));
+        buttons.photoHintBG.SetActive(false);
+        buttons.hintImage = TestGame.UI("HintImage", buttons.photoHintBG, typeof(Image));
+        buttons.scrollMenu = TestGame.UI("ScrollMenu", l.GuiCanvas, new Vector2(0, -500), new Vector2(400, 200), typeof(Image), typeof(Animator));
+        TestGame.Set(buttons, "_btnHint", l.HintButton);
+        l.HintButton.GetComponent<Button>().onClick.AddListener(() => buttons.Hits(timer));
+
+        l.EndScreen = Stretch(TestGame.UI("EndScreen", l.GuiCanvas, typeof(Image)));
+        var end = l.EndScreen.AddComponent<EndScreenController>();
+        end.placeStar = TestGame.UI("Stars", l.EndScreen, typeof(Image));
+        end.oneStar = TestGame.Sprite("star1"); end.twoStar = TestGame.Sprite("star2"); end.theerStar = TestGame.Sprite("star3");
+        end.scores = TestGame.Label(l.EndScreen, "Scores");
+        end.scoreMessage = TestGame.Label(l.EndScreen, "ScoreMessage").gameObject;
+        end.endscreenImage = TestGame.UI("EndscreenImage", l.EndScreen, typeof(Image));
+        l.EndScreen.AddComponent<EndScreenResiser>().ScoreMessage = end.scoreMessage;
+        l.EndScreen.SetActive(false);
+        l.Stand = Stretch(TestGame.UI("Stand", l.GuiCanvas, typeof(Image), typeof(PanelFadeAnimationScript)));
+        TestGame.UI("StandImage", l.Stand, typeof(Image));
+        l.Stand.SetActive(false);
+
+        l.GameController = new GameObject("GameController");
+        if (logic != null) l.GameController.AddComponent(logic);
+        var endGame = l.GameController.AddComponent<EndGame>();
+        endGame.dialog = l.EndScreen;
+        endGame.stand = l.Stand;
+        return l;
+    }
+
+    /// <summary>The find level's logic wired to this level's objects.</summary>
+    public GameLogicFind WireFind(params string[] firstElements)
+    {
+        var g = Logic<GameLogicFind>();
+        g.TextPanel = TextPanel; g.black = Black; g.score = Score; g.multi = Multi; g.scope = Scope;
+        g.allActiveItems.AddRange(ItemObjects);
+        foreach (var n in firstElements) g.firstElements.Add(Item(n));
+        return g;
+    }
+
+    public GameLogicFindPair WirePair()
+    {
+        var g = Logic<GameLogicFindPair>();
+        g.TextPanel = TextPanel; g.black = Black; g.score = Score; g.multi = Multi;
+        g.allActiveItems.AddRange(ItemObjects);
+        return g;
+    }
+
+    static GameObject TaskEntryPrefab()
+    {
+        var p = UnityHost.Prefab("TaskEntry", typeof(RectTransform), typeof(TaskObjectScript));
+        var t = p.GetComponent<TaskObjectScript>();
+        t.TextObject = TestGame.UI("Text", p, typeof(Text), typeof(Animator));
+        t.ButtonObject = TestGame.UI("Button", p, typeof(Image), typeof(Button));
+        t.ButtonObject.GetComponent<Button>().onClick.AddListener(t.TaskTextPressed);
+        t.HighlightObject.Add(TestGame.UI("Highlight", p, typeof(Image)));
+        t.ImageObject = TestGame.UI("Image", p, typeof(Image));
+        t.SmallImageObject = TestGame.UI("SmallImage", p, typeof(Image));
+        return p;
+    }
+
+    public static GameObject Stretch(GameObject g)
+    {
+        var rt = (RectTransform)g.transform;
+        rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero; rt.anchoredPosition = Vector2.zero;
+        return g;
+    }
+}
