@@ -117,6 +117,7 @@ public class PickItem: MonoBehaviour
             }
             
             ChangeScore();
+            CheckNameForStand();
             isPick = true;
 
             // countPress belongs to whichever controller is present; GameLogicFind is checked

@@ -98,6 +98,7 @@ public class Level
     {
         var g = Logic<GameLogicFind>();
         g.TextPanel = TextPanel; g.black = Black; g.score = Score; g.multi = Multi; g.scope = Scope;
+        g.timerBar = TestGame.UI("TimerBar", Score.transform.parent.gameObject, typeof(Image)).GetComponent<Image>();
         g.allActiveItems.AddRange(ItemObjects);
         foreach (var n in firstElements) g.firstElements.Add(Item(n));
         return g;
