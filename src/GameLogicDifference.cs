@@ -98,8 +98,51 @@ public class GameLogicDifference : MonoBehaviour {
 						});
 					}
 				}
+				// A tap on a selected element finds that difference.
+				GameObject element = item;
+				item.GetComponent<Button> ().onClick.AddListener (() => {
+					FoundDifference (element);
+				});
 			}
 		}
+	}
+
+	/// <summary>
+	/// Marks the tapped element and its same-named partner on the other side as found, scores it
+	/// with the multiplier, restarts the multiplier timer and counts the difference down.
+	/// </summary>
+	public void FoundDifference (GameObject element) {
+		GameObject right = selectedElementsRight.Find (el => el.name == element.name);
+		GameObject left = selectedElementsLeft.Find (el => el.name == element.name);
+		if (right == null || left == null) {
+			return;
+		}
+
+		foreach (GameObject found in new GameObject[] { right, left }) {
+			GameObject mark = GameObject.Instantiate (cycle);
+			mark.transform.SetParent (found.transform.parent);
+			mark.transform.localPosition = found.transform.localPosition;
+			mark.transform.localScale = new Vector3 (1, 1, 1);
+			found.GetComponent<Button> ().interactable = false;
+		}
+		selectedElementsRight.Remove (right);
+		selectedElementsLeft.Remove (left);
+
+		int points = AppController.getLevelParameters (SceneManager.GetActiveScene ().name).ItemScore * AppController.Instance.ScoreMultiplierValue;
+		AppController.Instance.ScoreMultiplierValue++;
+		AppController.Instance.ScoreValue += points;
+
+		DifferenceTimer timer = DifferenceTimer.Instance;
+		timer.score.text = "Score: " + AppController.Instance.ScoreValue.ToString ();
+		timer.multi.text = "x" + AppController.Instance.ScoreMultiplierValue;
+		timer.countClick += 0.2f;
+		timer.timeScore = 5f / timer.countClick;
+		timer.timeScoreFull = timer.timeScore;
+		timer.startTimer = true;
+		timer.countPress = 0;
+
+		AppController.Instance.AudioManager.PlayFound ();
+		CheckCountDifference ();
 	}
 
 	private void SelectElements(List<GameObject> elements) {
