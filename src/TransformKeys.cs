@@ -92,6 +92,13 @@ public class TransformKeys : MonoBehaviour
                 }
                 placeController.keyAtThePlace = this.gameObject;
             }
+            // An ingredient slot takes the key and counts it once.
+            PlaceIngridientsController ingridientsController = mouseOverPosition.GetComponent<PlaceIngridientsController>();
+            if (ingridientsController != null && ingridientsController.keyAtThePlace != this.gameObject)
+            {
+                ingridientsController.keyAtThePlace = this.gameObject;
+                ingridientsController.AddItemAndCheckEndGame();
+            }
             this.gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
             myCurrentPlace = mouseOverPosition;
             StartCoroutine(MoveToStart(mouseOverPosition.transform.position, mouseOverPosition));

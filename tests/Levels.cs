@@ -70,6 +70,7 @@ public class Level
         buttons.hintImage = TestGame.UI("HintImage", buttons.photoHintBG, typeof(Image));
         buttons.scrollMenu = TestGame.UI("ScrollMenu", l.GuiCanvas, new Vector2(0, -500), new Vector2(400, 200), typeof(Image), typeof(Animator));
         TestGame.Set(buttons, "_btnHint", l.HintButton);
+        TestGame.Set(buttons, "prefabOval", UnityHost.Prefab("Oval", typeof(RectTransform), typeof(Image)));
         l.HintButton.GetComponent<Button>().onClick.AddListener(() => buttons.Hits(timer));
 
         l.EndScreen = Stretch(TestGame.UI("EndScreen", l.GuiCanvas, typeof(Image)));
@@ -91,6 +92,24 @@ public class Level
         endGame.dialog = l.EndScreen;
         endGame.stand = l.Stand;
         return l;
+    }
+
+    /// <summary>The inventory tray under the GUI canvas: a slot, an item with TransNeedEl and a lock each.</summary>
+    public RepositoryCatcher Tray(int count)
+    {
+        var tray = TestGame.UI("RepositoryPanel", GuiCanvas, new Vector2(-500, -370), new Vector2(120 * count, 100), typeof(Image));
+        ((RectTransform)tray.transform).pivot = Vector2.zero;
+        var repo = tray.AddComponent<RepositoryCatcher>();
+        for (int i = 0; i < count; i++)
+        {
+            var slot = TestGame.UI("slot" + i, tray, new Vector2(-60 * (count - 1) + 120 * i, 0), new Vector2(100, 100));
+            var item = TestGame.UI("empty" + i, slot, typeof(Image), typeof(TransNeedEl));
+            item.GetComponent<TransNeedEl>().index = i;
+            repo.repoSlots.Add(slot);
+            repo.repoItems.Add(item);
+            repo.locks.Add(TestGame.UI("lock" + i, slot, typeof(Image)));
+        }
+        return repo;
     }
 
     /// <summary>The find level's logic wired to this level's objects.</summary>
