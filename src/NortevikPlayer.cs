@@ -106,7 +106,7 @@ public class NortevikPlayer
 
 	public void TakePreviewHint (int count)
 	{
-		FeaturePreviewHint += count;
+		FeaturePreviewHint -= count;
 	}
 
 	public void AddPreviewHint (int count)

@@ -66,9 +66,18 @@ public class Level
         buttons.activityIndicator = TestGame.UI("activityIndicator", l.Buttons);
         buttons.activityIndicator.SetActive(false);
         buttons.photoHintBG = TestGame.UI("PhotoHintBG", l.GuiCanvas, typeof(Image));
+        TestGame.UI("Close", buttons.photoHintBG, typeof(Image));
+        TestGame.UI("Photo", buttons.photoHintBG, typeof(Image));
         buttons.photoHintBG.SetActive(false);
-        buttons.hintImage = TestGame.UI("HintImage", buttons.photoHintBG, typeof(Image));
-        buttons.scrollMenu = TestGame.UI("ScrollMenu", l.GuiCanvas, new Vector2(0, -500), new Vector2(400, 200), typeof(Image), typeof(Animator));
+        buttons.hintImage = TestGame.UI("Icon", l.HintButton, typeof(Image));
+        l.Scope.transform.parent.GetComponent<Button>().onClick.AddListener(buttons.OnButtonClickScope);
+        var dialogs = Dialogs.Canvas();
+        buttons.DialogGO = Dialogs.Suggest(dialogs).gameObject;
+        buttons.ShopGO = Dialogs.Shop(dialogs).gameObject;
+        buttons.scrollMenu = TestGame.UI("ScrollMenu", l.GuiCanvas, new Vector2(0, -500), new Vector2(400, 200), typeof(Image), typeof(Animator), typeof(GameButtonsScrollBar));
+        var bar = buttons.scrollMenu.GetComponent<GameButtonsScrollBar>();
+        bar.DialogGO = buttons.DialogGO;
+        bar.rect1 = (RectTransform)l.LevelCanvas.transform.GetChild(0);
         TestGame.Set(buttons, "_btnHint", l.HintButton);
         TestGame.Set(buttons, "prefabOval", UnityHost.Prefab("Oval", typeof(RectTransform), typeof(Image)));
         l.HintButton.GetComponent<Button>().onClick.AddListener(() => buttons.Hits(timer));
@@ -135,12 +144,12 @@ public class Level
     {
         var p = UnityHost.Prefab("TaskEntry", typeof(RectTransform), typeof(TaskObjectScript));
         var t = p.GetComponent<TaskObjectScript>();
-        t.TextObject = TestGame.UI("Text", p, typeof(Text), typeof(Animator));
-        t.ButtonObject = TestGame.UI("Button", p, typeof(Image), typeof(Button));
+        t.TextObject = Stretch(TestGame.UI("Text", p, typeof(Text), typeof(Animator)));
+        t.HighlightObject.Add(Stretch(TestGame.UI("Highlight", p, typeof(Image))));
+        t.ImageObject = Stretch(TestGame.UI("Image", p, typeof(Image)));
+        t.SmallImageObject = Stretch(TestGame.UI("SmallImage", p, typeof(Image)));
+        t.ButtonObject = Stretch(TestGame.UI("Button", p, typeof(Image), typeof(Button)));
         t.ButtonObject.GetComponent<Button>().onClick.AddListener(t.TaskTextPressed);
-        t.HighlightObject.Add(TestGame.UI("Highlight", p, typeof(Image)));
-        t.ImageObject = TestGame.UI("Image", p, typeof(Image));
-        t.SmallImageObject = TestGame.UI("SmallImage", p, typeof(Image));
         return p;
     }
 
