@@ -26,9 +26,11 @@ public static class Dialogs
         return g;
     }
 
+    /// <summary>A button with a label; each button of a dialog gets its own place in a row.</summary>
     static GameObject Button(GameObject parent, string name)
     {
-        var b = TestGame.UI(name, parent, typeof(Image), typeof(Button));
+        int place = parent.GetComponentsInChildren<Button>(true).Count(b => b.gameObject != parent);
+        var b = TestGame.UI(name, parent, new Vector2(-300 + 150 * place, -300), new Vector2(120, 60), typeof(Image), typeof(Button));
         TestGame.Label(b);
         return b;
     }

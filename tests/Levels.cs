@@ -61,7 +61,7 @@ public class Level
         l.Black = Stretch(TestGame.UI("black", l.GuiCanvas, typeof(Image)));
         l.Black.SetActive(false);
 
-        l.Buttons = TestGame.UI("GameButtons", l.GuiCanvas);
+        l.Buttons = guiPanel;
         var buttons = l.Buttons.AddComponent<GameButtonsPanel>();
         buttons.activityIndicator = TestGame.UI("activityIndicator", l.Buttons);
         buttons.activityIndicator.SetActive(false);
