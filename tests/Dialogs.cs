@@ -66,7 +66,7 @@ public static class Dialogs
         h.titleText = TestGame.Label(bonus, "Title").gameObject;
         h.description1Text = TestGame.Label(bonus, "Description").gameObject;
         h.iconImage = TestGame.UI("Icon", bonus, typeof(Image));
-        h.iconSprites = Enumerable.Range(0, 9).Select(i => TestGame.Sprite("promo" + i)).ToArray();
+        h.iconSprites = Enumerable.Range(0, 10).Select(i => TestGame.Sprite("promo" + i)).ToArray();
         h.showInstantHintBonusDialog = instantHint;
         h.showPhotoHintBonusDialog = photoHint;
         foreach (var (name, call) in new (string, UnityEngine.Events.UnityAction)[] { ("Download", h.DownloadButton), ("No", h.NoButton), ("Close", h.CloseButton) })

@@ -25,11 +25,19 @@ public static class TestGame
     }
 
     /// <summary>Starts the game as the player does: scene 0 with the app object, then a few frames.</summary>
-    public static GameObject Boot(string prefsFile = null, Action scene0 = null)
+    public static GameObject Boot(string prefsFile = null, Action scene0 = null, RuntimePlatform platform = RuntimePlatform.WindowsEditor,
+        AndroidSubPlatform store = AndroidSubPlatform.GooglePlay)
     {
         Reset(prefsFile);
+        UnityHost.SetPlatform(platform);
         GameObject app = null;
-        UnityHost.SceneBuilders["Premenu"] = () => { app = GameStart.BuildAppObject(); GameStart.BuildEventSystem(); scene0?.Invoke(); };
+        UnityHost.SceneBuilders["Premenu"] = () =>
+        {
+            app = GameStart.BuildAppObject();
+            app.GetComponent<lannebex.domain.AppController>().subPlatform = store;
+            GameStart.BuildEventSystem();
+            scene0?.Invoke();
+        };
         UnityHost.LoadScene(0);
         UnityHost.Step(3);
         return app;
