@@ -62,7 +62,10 @@ public class LoadSceneAnimationController : MonoBehaviour {
             check *= item.GetComponent<LoadscreenImageAndTextManager>().isEnded ? 1 : 0;
         }
 
-        if (check == 1)
+        // Inside the level that is being opened, the ended script is its intro.
+        if (check == 1 && SceneManager.GetActiveScene().buildIndex != 0 && AppController.Instance.LevelToLoad == SceneManager.GetActiveScene().buildIndex)
+            StartCoroutine(OpenLevelOrHidePrescriptCoroutine());
+        else if (check == 1)
             StartCoroutine(OpenLevelCoroutine());
     }
 
