@@ -77,7 +77,7 @@ public static class Dialogs
     /// <summary>The offer dialog (inactive until opened).</summary>
     public static SuggestDialogManager Suggest(GameObject canvas)
     {
-        var g = Panel("SuggestDialog", canvas, typeof(SuggestDialogManager));
+        var g = Panel("Dialog", canvas, typeof(SuggestDialogManager));
         var s = g.GetComponent<SuggestDialogManager>();
         s.Text1 = TestGame.Label(g, "Text1").gameObject;
         s.Text2 = TestGame.Label(g, "Text2").gameObject;

@@ -22,8 +22,7 @@ public class ShopTests
 
     static ShopPanelManager Shop => GameButtonsPanel.Instance.ShopGO.GetComponent<ShopPanelManager>();
     static ShopItemScript Item(string id) => Shop.shopItemsList.Select(i => i.GetComponent<ShopItemScript>()).First(i => i.ItemID == id);
-    static string DialogText(string part) => GameObject.Find("DialogCanvas").transform.Find("Dialog").GetComponent<DialogPanelManager>().GetType()
-        .GetField(part).GetValue(GameObject.Find("DialogCanvas").transform.Find("Dialog").GetComponent<DialogPanelManager>()) is GameObject g ? g.GetComponent<Text>().text : null;
+    static DialogPanelManager Message => GameObject.Find("DialogCanvas").GetComponentsInChildren<DialogPanelManager>().LastOrDefault();
 
     [Fact]
     public void TheShopListsTheIapsMarksOwnedOnesAndShowsTheBonusOnceAfterClosing()
@@ -60,16 +59,16 @@ public class ShopTests
         Shop.OpenShopDialog();
         UnityHost.SetInternet(false);
         UnityHost.Click(Item(NortevikPurchasing.IapId_FastHint).gameObject);
-        Assert.Equal("Error", DialogText("titleText"));
-        Assert.Equal("No internet connection!", DialogText("infoText"));
-        UnityHost.Click(GameObject.Find("DialogCanvas/Dialog/OK"));
+        Assert.Equal("Error", Message.titleText.GetComponent<Text>().text);
+        Assert.Equal("No internet connection!", Message.infoText.GetComponent<Text>().text);
+        UnityHost.Click(Message.okButton);
         UnityHost.RunSeconds(0.6f);
-        Assert.Null(GameObject.Find("DialogCanvas/Dialog"));
+        Assert.Null(Message);
 
         UnityHost.SetInternet(true);
         UnityHost.Click(Item(NortevikPurchasing.IapId_FastHint).gameObject);
-        Assert.Equal("Purchase Failed", DialogText("titleText"));
-        Assert.Equal("There was a problem with the payment.", DialogText("infoText"));
+        Assert.Equal("Purchase Failed", Message.titleText.GetComponent<Text>().text);
+        Assert.Equal("There was a problem with the payment.", Message.infoText.GetComponent<Text>().text);
         Assert.False(AppController.Instance.nortevikPlayer.FeatureFastHint);
         Assert.False(Shop.ActivityIndicator.activeSelf);
     }
