@@ -100,8 +100,10 @@ public class UnityMainThreadDispatcher : MonoBehaviour
 
     void OnDestroy()
     {
-        // Cleared so Exists() reports false once the object is gone.
-        _instance = null;
+        // Cleared so Exists() reports false once the object is gone; a second copy that destroys
+        // itself leaves the first in place.
+        if (_instance == this)
+            _instance = null;
     }
 
 
