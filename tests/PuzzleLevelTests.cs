@@ -6,13 +6,16 @@ using Xunit;
 public class PuzzleLevelTests
 {
     // LockHidding (build index 5) is scored by time: BaseTime 100, no item score.
-    static Level Start(params float[] angles)
+    static Level Start(params float[] angles) => Start("LockHidding", null, angles);
+
+    static Level Start(string scene, System.Action<Level> more, params float[] angles)
     {
         TestGame.Boot();
         Level level = null;
-        TestGame.Load("LockHidding", () =>
+        TestGame.Load(scene, () =>
         {
             level = Level.Build(typeof(GameLogicPuzzle));
+            more?.Invoke(level);
             var logic = level.Logic<GameLogicPuzzle>();
             for (int i = 0; i < angles.Length; i++)
             {
@@ -73,5 +76,36 @@ public class PuzzleLevelTests
         Assert.Equal(0f, GameLogicPuzzle.Instance.allActiveItems[1].transform.eulerAngles.z);
         Assert.Equal(1, GameButtonsPanel.Instance.countHint);
         Assert.True(level.EndScreen.activeSelf);
+    }
+
+    [Fact]
+    public void APuzzleWithAnInventorySlotEndsOnlyWhenTheItemIsPlaced()
+    {
+        RepositoryCatcher repo = null;
+        GameObject target = null;
+        var level = Start("LockElephant", l =>
+        {
+            repo = l.Tray(1);
+            repo.repoItems[0].name = "key";
+            repo.repoItems[0].GetComponent<TransNeedEl>().repoID = "key";
+            target = TestGame.UI("lock", l.Items, new Vector2(300, 200), new Vector2(80, 80), typeof(Image), typeof(KeyElController));
+            target.GetComponent<KeyElController>().waitID = "key";
+            repo.slots.Add(target);
+        }, 0f, 270f);
+        level.ItemObjects.AddRange(GameLogicPuzzle.Instance.allActiveItems);
+        Tap(level, "2");
+        Assert.True(GameLogicPuzzle.Instance.endGame);
+        Assert.False(level.EndScreen.activeSelf);
+
+        var key = repo.repoItems[0];
+        UnityHost.PointerMove(UnityHost.CenterOf(key));
+        repo.OnMouseDown();
+        UnityHost.PointerMove(UnityHost.CenterOf(target) + new Vector2(50, -50));
+        UnityHost.Step();
+        repo.OnMouseUp();
+        Assert.Same(target.transform, key.transform.parent);
+        UnityHost.RunSeconds(2.5f);
+        Assert.True(level.EndScreen.activeSelf);
+        Assert.Equal(3, AppController.GetStarsForLevel(31));
     }
 }
