@@ -45,7 +45,6 @@ namespace GoogleMobileAds.Api
             if (adsLoad) { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
             else OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill: no ad network here" });
         }
-        public bool IsLoaded() => loaded;
         public void Show() { if (!loaded) return; shown = this; OnAdOpening?.Invoke(this, EventArgs.Empty); }
         public void Destroy() { loaded = false; if (shown == this) shown = null; }
     }

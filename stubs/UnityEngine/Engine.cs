@@ -32,7 +32,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) => objects.Add(g);
         internal static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed && g.inScene).ToList();
-        internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
 
         internal static bool NeedsRect(Type t) =>
             t.Namespace == "UnityEngine.UI" || t == typeof(Canvas) || t == typeof(CanvasGroup) || t.IsSubclassOf(typeof(UI.Graphic));
@@ -214,8 +213,6 @@ namespace UnityEngine
         }
 
         internal static void ScheduleInvoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
-        internal static void CancelInvokes(MonoBehaviour mb) => invokes.RemoveAll(i => i.owner == (object)mb);
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.owner == (object)mb && i.method == method);
 
         // ---- the frame ----
         internal static void Frame()
@@ -302,7 +299,7 @@ namespace UnityEngine
         {
             var g = new GameObject(src.name);
             g.activeSelfField = src.activeSelfField;
-            g.tag = src.tag; g.layer = src.layer;
+            g.tag = src.tag;
             if (src.transform is RectTransform) Engine.MakeRect(g);
             map[src] = g;
             map[src.transform] = g.transform;

@@ -12,13 +12,12 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public abstract class AbstractEventData { public bool used; public void Use() { used = true; } }
+    public abstract class AbstractEventData { }
     public class BaseEventData : AbstractEventData { }
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
         public Vector2 pressPosition;
-        public GameObject pointerPress;
         public GameObject pointerDrag;
         public bool dragging;
         public List<GameObject> hovered = new List<GameObject>();
@@ -63,7 +62,6 @@ namespace UnityEngine.EventSystems
         protected override void OnDisable() { if (_current == this) _current = null; }
 
         public bool IsPointerOverGameObject() => RaycastAll(Input.mousePosition).Count > 0;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
 
         /// <summary>The graphics under a screen point, topmost first.</summary>
         public List<GameObject> RaycastAll(Vector2 p)

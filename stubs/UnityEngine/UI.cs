@@ -9,16 +9,12 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public int ListenerCount => listeners.Count;
         public void Invoke() { foreach (var l in listeners.ToList()) Engine.Call(() => { l(); return null; }); }
         /// <summary>Instantiate's copy: a listener on a copied object calls that object's copy, as a
         /// persistent listener does in Unity.</summary>
@@ -39,7 +35,6 @@ namespace UnityEngine
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 
@@ -47,8 +42,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public bool overrideSorting;
-        public bool isRootCanvas => ((RectTransform)transform).IsRootCanvas;
     }
 
     public class CanvasGroup : Behaviour
@@ -71,8 +64,6 @@ namespace UnityEngine
             worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) =>
-            rect.rect.Contains(rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0)));
     }
 }
 
@@ -86,12 +77,9 @@ namespace UnityEngine.UI
         public bool raycastTarget { get; set; } = true;
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public virtual void SetAllDirty() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
     }
 
-    public abstract class MaskableGraphic : Graphic { public bool maskable { get; set; } = true; }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
@@ -99,18 +87,11 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public Type type { get; set; } = Type.Simple;
         public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
         public override Texture mainTexture => sprite != null ? sprite.texture : null;
         public void SetNativeSize()
         {
             if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.textureRect.width, sprite.textureRect.height);
         }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
-        public override Texture mainTexture => texture;
     }
 
     public class Text : MaskableGraphic
@@ -120,7 +101,6 @@ namespace UnityEngine.UI
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
         public bool resizeTextForBestFit { get; set; }
@@ -137,7 +117,6 @@ namespace UnityEngine.UI
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         public bool interactable { get; set; } = true;
         public Transition transition { get; set; } = Transition.ColorTint;
-        public Graphic targetGraphic { get; set; }
         public bool IsInteractable()
         {
             if (!interactable) return false;
@@ -160,28 +139,19 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
-        public RectTransform content { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public bool inertia { get; set; } = true;
         public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
         Vector2 _normalizedPosition;
         public Vector2 normalizedPosition { get { return _normalizedPosition; } set { _normalizedPosition = value; } }
-        public float horizontalNormalizedPosition { get { return _normalizedPosition.x; } set { _normalizedPosition.x = value; } }
-        public float verticalNormalizedPosition { get { return _normalizedPosition.y; } set { _normalizedPosition.y = value; } }
         public void OnBeginDrag(PointerEventData eventData) { }
         public void OnEndDrag(PointerEventData eventData) { }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
-        public float matchWidthOrHeight { get; set; }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour { }

@@ -102,7 +102,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { Input.pendingKeys.Add(key); Step(); }
         public static void SetAxis(string name, float value) => Input.pendingAxes[name] = value;
         public static void SetTouches(params Touch[] touches) => Input.pendingTouches = touches.ToList();
-        public static void SetMousePresent(bool present) => Input.mousePresent = present;
 
         // ---- application messages ----
         public static void Focus(bool focus) => Broadcast("OnApplicationFocus", focus);
