@@ -40,6 +40,9 @@ public static class TestGame
         };
         UnityHost.LoadScene(0);
         UnityHost.Step(3);
+        // Remote Config answers on a worker thread; the tests go on once its values are active.
+        var fetched = typeof(TAGsManager).GetField("isConfigFetched", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        System.Threading.SpinWait.SpinUntil(() => (bool)fetched.GetValue(app.GetComponent<TAGsManager>()), 5000);
         return app;
     }
 
