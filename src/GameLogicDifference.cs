@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -125,8 +126,8 @@ public class GameLogicDifference : MonoBehaviour {
 			mark.transform.localScale = new Vector3 (1, 1, 1);
 			found.GetComponent<Button> ().interactable = false;
 		}
-		selectedElementsRight.Remove (right);
-		selectedElementsLeft.Remove (left);
+		// Taken out at the end of the frame, so that this tap still reads as a tap on a difference.
+		StartCoroutine (RemoveFound (right, left));
 
 		int points = AppController.getLevelParameters (SceneManager.GetActiveScene ().name).ItemScore * AppController.Instance.ScoreMultiplierValue;
 		AppController.Instance.ScoreMultiplierValue++;
@@ -143,6 +144,12 @@ public class GameLogicDifference : MonoBehaviour {
 
 		AppController.Instance.AudioManager.PlayFound ();
 		CheckCountDifference ();
+	}
+
+	private IEnumerator RemoveFound (GameObject right, GameObject left) {
+		yield return new WaitForEndOfFrame ();
+		selectedElementsRight.Remove (right);
+		selectedElementsLeft.Remove (left);
 	}
 
 	private void SelectElements(List<GameObject> elements) {

@@ -204,7 +204,7 @@ public class GameLogicFind : MonoBehaviour
         NortevikUtils.NortevikDebugOut("NORTEVIK GameLogicFind : AddSelectedItemsToTextPanel");
         TextPanelWorker textPanelWorker = TextPanel.GetComponent<TextPanelWorker>();
 
-        // index only moves past single items or words the panel removed. For a repeated name,
+        // index only moves past single items or words the panel ignored. For a repeated name,
         // ActivateSelectedItems takes every copy out of selectedItems, so the next entry slides
         // into the same index. The loop stops when the panel reports NoFreeSpace or the list runs
         // out.
@@ -444,6 +444,7 @@ public class GameLogicFind : MonoBehaviour
 
         //если есть элементы в любом списке, то перемешать их
         ItemsHelper.RandomizeList(onlyOneElements);
+        ItemsHelper.RandomizeList(manyElements);
 
         //Если элементов с неиспользованными картинками много
         //то добавляем сколько требуется, 

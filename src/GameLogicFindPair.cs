@@ -67,7 +67,7 @@ public class GameLogicFindPair : MonoBehaviour
 
         List<GameObject> items = new List<GameObject>(allActiveItems);
         items.AddRange(needItems);
-        playedItemsNames = ItemsHelper.GetElementsImageNames(items);
+        ItemsHelper.AddUniqueObjectImageNamesToList(playedItemsNames, items);
 
         // Each name goes on the panel once, counted by how many items carry it (two per pair).
         foreach (GameObject item in items)

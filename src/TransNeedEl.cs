@@ -263,7 +263,7 @@ public class TransNeedEl : MonoBehaviour{
                 Destroy(gameObject);
             }
         }
-        else if (!KeyElController.Instance.enter && checkPos)
+        else if (checkPos)
         {
             StartCoroutine(ItemBackToUI(index));
         }

@@ -114,6 +114,14 @@ public class DifferenceLevelTests
     public void MoreThanThreeWrongTapsInTwoSecondsCostPoints()
     {
         var d = Start();
+        // The tap that finds a difference is no wrong tap: a miss, a find and three misses cost nothing.
+        UnityHost.Click(new Vector2(500, 120));
+        UnityHost.Click(d.RightElements[0]);
+        for (int i = 0; i < 3; i++) UnityHost.Click(new Vector2(500, 121 + i));
+        Assert.Equal(1000, AppController.Instance.ScoreValue);
+        Assert.False(d.Black.activeSelf);
+        UnityHost.RunSeconds(3f);
+
         AppController.Instance.ScoreValue = 3000;
         for (int i = 0; i < 5; i++) UnityHost.Click(new Vector2(500, 120 + i));
         Assert.Equal(1000, AppController.Instance.ScoreValue);

@@ -42,6 +42,16 @@ public class FindLevelTests
         level = Start(new string[0], null, many);
         Assert.Contains(level.Item("thing10"), GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems));
         Assert.Contains(level.Item("thing11"), GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems));
+
+        // Unplayed pictures are picked at random, not in the order the level lists them.
+        var fresh = Enumerable.Range(0, 15).Select(i => ("new" + i, "new" + i)).ToArray();
+        var sets = Enumerable.Range(1, 4).Select(seed =>
+        {
+            UnityEngine.Random.InitState(seed);
+            Start(new string[0], null, fresh);
+            return string.Join(",", GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems).Select(i => i.name).OrderBy(n => n));
+        }).ToList();
+        Assert.True(sets.Distinct().Count() > 1, sets[0]);
     }
 
     [Fact]

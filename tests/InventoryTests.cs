@@ -78,10 +78,16 @@ public class InventoryTests
         StartFindLevel("LevelRoom", "book");
         var key = PickKeyIntoTray();
 
-        Drag(key, OnTarget + new Vector2(200, 0));
-        Assert.Same(repo.repoSlots[0].transform, key.transform.parent);
-        Assert.True(Vector3.Distance(repo.repoSlots[0].transform.position, key.transform.position) <= 1f);
+        // A drop beside the target, or on a target that waits for another item, goes back to the tray.
+        foreach (var (to, waitID) in new[] { (OnTarget + new Vector2(200, 0), "key"), (OnTarget, "lamp") })
+        {
+            target.GetComponent<KeyElController>().waitID = waitID;
+            Drag(key, to);
+            Assert.Same(repo.repoSlots[0].transform, key.transform.parent);
+            Assert.True(Vector3.Distance(repo.repoSlots[0].transform.position, key.transform.position) <= 1f);
+        }
 
+        target.GetComponent<KeyElController>().waitID = "key";
         Drag(key, OnTarget);
         Assert.False(key);
     }

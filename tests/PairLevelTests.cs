@@ -10,7 +10,7 @@ public class PairLevelTests
         Level level = null;
         TestGame.Load("LevelLock", () =>
         {
-            level = Level.Build(typeof(GameLogicFindPair), ("key", "key"), ("lamp", "lamp"), ("key", "keycopy"), ("lamp", "lampcopy"));
+            level = Level.Build(typeof(GameLogicFindPair), ("key", "key"), ("lamp", "lamp"), ("key", "key"), ("lamp", "lampcopy"));
             level.WirePair();
             for (int i = 1; i <= 8; i++)
                 TestGame.UI(i.ToString(), level.LevelCanvas, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>().color = new Color(1, 1, 1, 0);
@@ -44,7 +44,9 @@ public class PairLevelTests
         Assert.True(level.EndScreen.activeSelf);
         Assert.Equal("3000", EndScreenController.Instance.scores.text);
         Assert.Equal(1, AppController.GetStarsForLevel(7));
-        Assert.Equal(",key,,lamp,,keycopy,,lampcopy,", PlayerPrefs.GetString("PlayedItems_7"));
+        // A picture that several items carry is stored once.
+        Assert.Equal(",key,,lamp,,lampcopy,", PlayerPrefs.GetString("PlayedItems_7"));
+        Assert.Equal(3, PlayerPrefs.GetInt("PlayedItemsCount_7"));
         TestGame.NoExceptions();
     }
 
