@@ -80,8 +80,10 @@ public class MapTests
     [Fact]
     public void ALockedLevelShowsTheDialogAndAnOpenOneIsLoaded()
     {
-        var map = Start();
-        Button(map, 3).OpenSelectedLevel();
+        // The side buttons are tilted: a tap takes the one drawn under it, here the locked fifth.
+        var map = Start(4, 4);
+        UnityHost.Step(3);
+        UnityHost.Click(map.Buttons[4]);
         var d = map.DialogCanvas.GetComponentInChildren<DialogPanelManager>();
         Assert.Equal("Level locked", d.titleText.GetComponent<Text>().text);
         Assert.Equal("Finish the previous locations first to open this one.", d.infoText.GetComponent<Text>().text);
@@ -194,6 +196,12 @@ public class MapTests
         button.GetComponent<VolumeSetter>().SetOffGO();
         Assert.Equal(1f, AppController.Instance.MusicVolume);
         Assert.False(off.activeSelf);
+
+        // The volumes stay set after quitting and starting again.
+        UnityHost.Quit();
+        TestGame.Boot(PlayerPrefs.FilePath);
+        Assert.Equal(1f, AppController.Instance.MusicVolume);
+        Assert.Equal(0.5f, AppController.Instance.SoundVolume, 2);
     }
 
     [Fact]

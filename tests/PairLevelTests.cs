@@ -35,6 +35,7 @@ public class PairLevelTests
 
         UnityHost.Click(level.ItemObjects[1]);
         UnityHost.Click(level.ItemObjects[3]);
+        Assert.Equal(0, logic.countPress);
         UnityHost.RunSeconds(2f);
         Assert.Equal(3000, AppController.Instance.ScoreValue);
         Assert.True(logic.isNullItems);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's EventSystem (UnityEngine.EventSystems), headless: a UI raycast at the
-// pointer over the canvases (raycast-target graphics, CanvasGroup.blocksRaycasts,
+// pointer over the canvases (raycast-target graphics hit where they are drawn, CanvasGroup.blocksRaycasts,
 // ICanvasRaycastFilter), clicks on the topmost Button at pointer release, and begin/end drag calls
 // past pixelDragThreshold. The engine calls Process once a frame, before the scripts' Update.
 using System.Collections.Generic;
@@ -34,14 +34,10 @@ namespace UnityEngine.EventSystems
 
     public abstract class PointerInputModule : BaseInputModule
     {
+        /// <summary>The pointer data of this frame's process step, taken before the click was sent.</summary>
         protected bool GetPointerData(int id, out PointerEventData data, bool create)
         {
-            data = new PointerEventData { position = Input.mousePosition };
-            var es = EventSystem.current;
-            if (es != null)
-                foreach (var g in es.RaycastAll(data.position))
-                    for (Transform t = g.transform; t != null; t = t.parent)
-                        if (!data.hovered.Contains(t.gameObject)) data.hovered.Add(t.gameObject);
+            data = EventSystem.current?.pointerData ?? new PointerEventData { position = Input.mousePosition };
             return true;
         }
     }
@@ -54,6 +50,7 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get { return _current ? _current : null; } set { _current = value; } }
         public int pixelDragThreshold { get; set; } = 10;
 
+        internal PointerEventData pointerData = new PointerEventData();
         GameObject pressGo, dragGo;
         Vector2 pressPos;
         bool dragging;
@@ -61,7 +58,7 @@ namespace UnityEngine.EventSystems
         protected override void OnEnable() { current = this; }
         protected override void OnDisable() { if (_current == this) _current = null; }
 
-        public bool IsPointerOverGameObject() => RaycastAll(Input.mousePosition).Count > 0;
+        public bool IsPointerOverGameObject() => pointerData.hovered.Count > 0;
 
         /// <summary>The graphics under a screen point, topmost first.</summary>
         public List<GameObject> RaycastAll(Vector2 p)
@@ -85,13 +82,28 @@ namespace UnityEngine.EventSystems
             var gr = g.GetComponent<Graphic>();
             if (blocks && gr != null && gr.enabled && gr.raycastTarget && t is RectTransform rt)
             {
-                Vector3 local = rt.InverseTransformPoint(new Vector3(p.x, p.y, 0));
-                Rect r = rt.rect;
-                if (local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax
+                // The drawn shape: the rect's world corners as they fall on the screen.
+                var c = new Vector3[4];
+                rt.GetWorldCorners(c);
+                if (Inside(c, p)
                     && g.components.OfType<ICanvasRaycastFilter>().All(f => !(f is Behaviour b) || !b.enabled || f.IsRaycastLocationValid(p, null)))
                     hits.Add(g);
             }
             foreach (var ch in t.children.ToList()) Walk(ch, p, hits, blocks);
+        }
+
+        /// <summary>Whether p lies in the quadrilateral of four corners in order (an empty one holds nothing).</summary>
+        static bool Inside(Vector3[] c, Vector2 p)
+        {
+            bool left = false, right = false;
+            for (int i = 0; i < 4; i++)
+            {
+                Vector3 a = c[i], b = c[(i + 1) % 4];
+                float cross = (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x);
+                left |= cross > 0;
+                right |= cross < 0;
+            }
+            return left != right;
         }
 
         static GameObject HandlerUp<T>(GameObject g) where T : class
@@ -104,9 +116,15 @@ namespace UnityEngine.EventSystems
         internal void Process()
         {
             Vector2 pos = Input.mousePosition;
+            // One raycast a frame, before any click is sent; the scripts read its pointer data.
+            var hits = RaycastAll(pos);
+            pointerData = new PointerEventData { position = pos };
+            foreach (var g in hits)
+                for (Transform t = g.transform; t != null; t = t.parent)
+                    if (!pointerData.hovered.Contains(t.gameObject)) pointerData.hovered.Add(t.gameObject);
+            var top = hits.FirstOrDefault();
             if (Input.GetButtonDown("Fire1"))
             {
-                var top = RaycastAll(pos).FirstOrDefault();
                 pressGo = HandlerUp<Button>(top);
                 dragGo = HandlerUp<IBeginDragHandler>(top);
                 pressPos = pos;
@@ -126,7 +144,6 @@ namespace UnityEngine.EventSystems
                     var data = new PointerEventData { position = pos, pressPosition = pressPos, pointerDrag = dragGo };
                     foreach (var h in dragGo.components.OfType<IEndDragHandler>().ToList()) Engine.Call(() => { h.OnEndDrag(data); return null; });
                 }
-                var top = RaycastAll(pos).FirstOrDefault();
                 var b = pressGo ? pressGo.GetComponent<Button>() : null;
                 if (b != null && HandlerUp<Button>(top) == pressGo && b.enabled && b.IsInteractable()) b.onClick.Invoke();
                 pressGo = dragGo = null;

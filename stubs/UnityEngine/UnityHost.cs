@@ -106,7 +106,8 @@ namespace UnityEngine
         // ---- application messages ----
         public static void Focus(bool focus) => Broadcast("OnApplicationFocus", focus);
         public static void Pause(bool pause) => Broadcast("OnApplicationPause", pause);
-        public static void Quit() { foreach (var mb in Behaviours()) Engine.Send(mb, "OnApplicationQuit"); }
+        /// <summary>The player quits: OnApplicationQuit, then PlayerPrefs are written, as Unity does.</summary>
+        public static void Quit() { foreach (var mb in Behaviours()) Engine.Send(mb, "OnApplicationQuit"); PlayerPrefs.Save(); }
 
         static List<MonoBehaviour> Behaviours() =>
             Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.enabled).ToList();
