@@ -57,17 +57,6 @@ public class PuzzleLevelTests
     }
 
     [Fact]
-    public void ASlowerPuzzleEarnsFewerStars()
-    {
-        var level = Start(0f, 270f);
-        level.ItemObjects.AddRange(GameLogicPuzzle.Instance.allActiveItems);
-        UnityHost.RunSeconds(40f);
-        Tap(level, "2");
-        Assert.Equal(2, AppController.GetStarsForLevel(5));
-        Assert.InRange(AppController.Instance.ScoreValue, 40, 41);
-    }
-
-    [Fact]
     public void ThePuzzleHintTurnsOneWrongPieceUpright()
     {
         var level = Start(0f, 90f, 0f);

@@ -42,7 +42,7 @@ public static class TestGame
         UnityHost.Step(3);
         // Remote Config answers on a worker thread; the tests go on once its values are active.
         var fetched = typeof(TAGsManager).GetField("isConfigFetched", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        System.Threading.SpinWait.SpinUntil(() => (bool)fetched.GetValue(app.GetComponent<TAGsManager>()), 5000);
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => (bool)fetched.GetValue(app.GetComponent<TAGsManager>()), 5000));
         return app;
     }
 

@@ -23,8 +23,6 @@ namespace DG.Tweening
         internal Action begin;
         internal Action<float> apply;
         internal bool started, killed, playing = true;
-        public bool IsActive() => !killed;
-        public void Kill() { killed = true; }
     }
 
     public class Tweener : Tween { }

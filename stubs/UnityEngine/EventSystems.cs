@@ -17,8 +17,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public Vector2 pressPosition;
-        public GameObject pointerDrag;
         public bool dragging;
         public List<GameObject> hovered = new List<GameObject>();
     }
@@ -133,7 +131,7 @@ namespace UnityEngine.EventSystems
             else if (Input.GetButton("Fire1") && !dragging && dragGo != null && Vector2.Distance(pos, pressPos) >= pixelDragThreshold)
             {
                 dragging = true;
-                var data = new PointerEventData { position = pos, pressPosition = pressPos, pointerDrag = dragGo, dragging = true };
+                var data = new PointerEventData { position = pos, dragging = true };
                 foreach (var h in dragGo.components.OfType<IBeginDragHandler>().ToList()) Engine.Call(() => { h.OnBeginDrag(data); return null; });
                 if (pressGo != dragGo) pressGo = null;
             }
@@ -141,7 +139,7 @@ namespace UnityEngine.EventSystems
             {
                 if (dragging && dragGo)
                 {
-                    var data = new PointerEventData { position = pos, pressPosition = pressPos, pointerDrag = dragGo };
+                    var data = new PointerEventData { position = pos };
                     foreach (var h in dragGo.components.OfType<IEndDragHandler>().ToList()) Engine.Call(() => { h.OnEndDrag(data); return null; });
                 }
                 var b = pressGo ? pressGo.GetComponent<Button>() : null;

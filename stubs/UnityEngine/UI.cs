@@ -31,7 +31,6 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
@@ -40,7 +39,6 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
     }
 
@@ -106,10 +104,9 @@ namespace UnityEngine.UI
         public bool resizeTextForBestFit { get; set; }
         public int resizeTextMinSize { get; set; } = 10;
         public int resizeTextMaxSize { get; set; } = 40;
-        public float lineSpacing { get; set; } = 1f;
         /// <summary>Measured as an average glyph of 0.55 em per character, the longest line.</summary>
         public float preferredWidth => _text.Split('\n').Select(l => l.Length).DefaultIfEmpty(0).Max() * fontSize * 0.55f;
-        public float preferredHeight => _text.Split('\n').Length * fontSize * 1.15f * lineSpacing;
+        public float preferredHeight => _text.Split('\n').Length * fontSize * 1.15f;
     }
 
     public class Selectable : UIBehaviour
