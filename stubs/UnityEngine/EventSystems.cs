@@ -1,7 +1,7 @@
 // Stand-in for Unity's EventSystem (UnityEngine.EventSystems), headless: a UI raycast at the
-// pointer over the canvases (raycast-target graphics hit where they are drawn, CanvasGroup.blocksRaycasts,
-// ICanvasRaycastFilter), clicks on the topmost Button at pointer release, and begin/end drag calls
-// past pixelDragThreshold. The engine calls Process once a frame, before the scripts' Update.
+// pointer over the canvases (raycast-target graphics where they are drawn, CanvasGroup.blocksRaycasts,
+// ICanvasRaycastFilter), once a frame in Process, before the scripts' Update; clicks on the topmost
+// Button at pointer release, and begin/end drag calls past pixelDragThreshold.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
