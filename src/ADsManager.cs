@@ -30,6 +30,10 @@ public class ADsManager : MonoBehaviour
 	bool isRequestInProgress;
 
 	private bool isInterstitialClosed;
+	// Set by the SDK's failure callbacks, which may come on another thread; Update requests the
+	// next tier on the main thread.
+	private bool isHighestInterstitialFailed;
+	private bool isHighInterstitialFailed;
     
 
 
@@ -60,6 +64,18 @@ public class ADsManager : MonoBehaviour
 			Debug.Log("TIMETRAP ADsManager : Invoke onCloseAction callback");
 			AppController.Instance.helperCallbackLoadLevel();
 			CleanUpInterstitialAd();
+		}
+
+		if (isHighestInterstitialFailed)
+		{
+			isHighestInterstitialFailed = false;
+			RequestInterstitialHighAd();
+		}
+
+		if (isHighInterstitialFailed)
+		{
+			isHighInterstitialFailed = false;
+			RequestInterstitialLowAd();
 		}
         
 
@@ -426,7 +442,7 @@ public class ADsManager : MonoBehaviour
 
 		CleanUpInterstitialAd();
 
-		RequestInterstitialHighAd();
+		isHighestInterstitialFailed = true;
 		
 		Debug.Log("TIMETRAP ADsManager : Interstitial Highest failed to load: \"" + e.Message + "\"");
 	}
@@ -437,7 +453,7 @@ public class ADsManager : MonoBehaviour
 
 		CleanUpInterstitialAd();
 
-		RequestInterstitialLowAd();
+		isHighInterstitialFailed = true;
 		
 		Debug.Log("TIMETRAP ADsManager : Interstitial High failed to load: \"" + e.Message + "\"");
 	}
@@ -500,9 +516,8 @@ public class ADsManager : MonoBehaviour
 	public void HandleInterstitialLeftApplication(object sender, System.EventArgs args)
 	{
 		
-		Debug.Log("TIMETRAP ADsManager : HandleInterstitialLeftApplication - Destroy ads");
-
-		AppController.Instance.helperCallbackLoadLevel();
-		CleanUpInterstitialAd();
+		// The ad stays until it is closed: HandleInterstitialClosed then loads the level on the
+		// main thread.
+		Debug.Log("TIMETRAP ADsManager : HandleInterstitialLeftApplication");
 	}
 }

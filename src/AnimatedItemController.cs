@@ -100,11 +100,11 @@ public class AnimatedItemController : MonoBehaviour
 		}
 
 		// if not looped and not end and triggerActive is true play sprite animation
-		if (animationSpritesList.Count > 0 && !isLooped && triggerActive)
+		if (animationSpritesList.Count > 0 && !isLooped && triggerActive && currentSpriteIndex < animationSpritesList.Count)
 		{
-			// The flag is cleared before the sprite branch, so when both lists are filled one
-			// trigger starts only the sprite animation and the movement needs a second trigger.
-			triggerActive = false;
+			// With keypoints too, the flag is left for the movement branch below, so one trigger
+			// starts both animations.
+			triggerActive = keypointsList.Count > 0;
 			StartCoroutine (AnimationCoroutine ());
 		}
 
@@ -126,14 +126,14 @@ public class AnimatedItemController : MonoBehaviour
 		deviceWidth = Screen.width;
 		// check scaling zoom of background image if available
 		if (!isPanorama && GameObject.Find ("BackgroundArt") != null) {
-			// Non-panorama: kZoom is replaced by the background zoom and the rect is resized. Each
-			// further resolution change multiplies sizeDelta again, e.g. zoom 1.5 twice gives
-			// 2.25x.
-			kZoom = GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
-			thisRect.sizeDelta *= kZoom;
+			// Non-panorama: kZoom is replaced by the background zoom and the rect is resized by the
+			// change from the last zoom, so the size stays the original size times the zoom.
+			float newZoom = GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
+			thisRect.sizeDelta *= newZoom / kZoom;
+			kZoom = newZoom;
 		} else if (GameObject.Find ("BackgroundArt") != null) {
-			// Panorama: zoom compounds into kZoom instead, e.g. 1 then 1.5 twice gives 2.25.
-			kZoom *= GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
+			// Panorama: kZoom follows the background zoom; the rect keeps its size.
+			kZoom = GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
 		}
 	}
 
@@ -172,9 +172,7 @@ public class AnimatedItemController : MonoBehaviour
 
 			curNode = currentXmlNode.Attributes ["rotate"];
 			if (curNode != null) {
-				// Here rotate is parsed as an int, unlike the float parse on child nodes, so
-				// "12.5" throws.
-				tempRotate = int.Parse (curNode.Value);
+				tempRotate = float.Parse (curNode.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
 			} else {
 				tempRotate = 0;
 			}
@@ -215,6 +213,11 @@ public class AnimatedItemController : MonoBehaviour
 			);
 
 			resultList.Add (firstKeyPoint);
+		}
+
+		// Without an animation node (objectIndex past the file's objects) there are no keypoints.
+		if (currentXmlNode == null) {
+			return resultList;
 		}
 
 		// check other nodes to create other keypoints
@@ -331,6 +334,15 @@ public class AnimatedItemController : MonoBehaviour
 			}
 			// if point exist set it
 			if (tempPointX != -1 || tempPointY != -1) {
+				// An axis that is not given keeps its place: a zero step from the previous position.
+				if (tempPointX == -1) {
+					isDeltaDistance = 1;
+					tempPointX = 0;
+				}
+				if (tempPointY == -1) {
+					clickAreaId = 1;
+					tempPointY = 0;
+				}
 				endPoint = new Vector3 (tempPointX, tempPointY, 0);
 			} else {
 				endPoint = new Vector3 (-1f, -1f, -1f);
@@ -449,9 +461,9 @@ public class AnimatedItemController : MonoBehaviour
 
 			// check point
 			Vector3 toPosition;
-			// The first keypoint sets values at once. Only an exact zero position counts as "no
-			// move", so the (-1,-1,-1) marker is applied as a position here.
-			if (currentKeypoint.pos == Vector3.zero) {
+			// The first keypoint sets values at once. A zero position or the (-1,-1,-1) marker
+			// counts as "no move".
+			if (currentKeypoint.pos == Vector3.zero || currentKeypoint.pos == new Vector3 (-1f, -1f, -1f)) {
 				// if no point - no move
 				toPosition = thisRect.anchoredPosition;
 			} else {

@@ -50,7 +50,7 @@ public class CoverFlowScroll : MonoBehaviour
 			buttonsArray[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(distanceBetweenButtons + spacingBetweenButtons, 0) * i;
 		}
 		//initial scroll panel position
-		scrollPanel.anchoredPosition = new Vector2(startButtonIndex * -distanceBetweenButtons, 0);
+		scrollPanel.anchoredPosition = new Vector2(startButtonIndex * -(distanceBetweenButtons + spacingBetweenButtons), 0);
 	}
 
 	void Update()

@@ -82,10 +82,12 @@ public class GUIPanelResizer : MonoBehaviour {
             scopeText.fontSize = _GUIParams.TextParams.ScopeSize;
         }
 
-        // Assumes HintButton has a child named "timer" with a Text; it is used here before the
-        // null check further down.
-        Text hintTimeText = HintButton.transform.Find("timer").gameObject.GetComponent<Text>(); 
-        hintTimeText.fontSize = _GUIParams.TextParams.HintTimerSize;
+        // Assumes an assigned HintButton has a child named "timer" with a Text.
+        if (null != HintButton)
+        {
+            Text hintTimeText = HintButton.transform.Find("timer").gameObject.GetComponent<Text>(); 
+            hintTimeText.fontSize = _GUIParams.TextParams.HintTimerSize;
+        }
 
         TextPanel.GetComponent<TextPanelWorker>().initTextPanelWorker();
 

@@ -232,8 +232,8 @@ public class GameButtonsPanel : MonoBehaviour
     public void closeMenuIfNeeded()
     {
         // Compares exact positions, so this only closes the menu once it sits exactly at needPos
-        // and is not moving.
-        if(!moveScrollBar && scrollMenu.transform.position == needPos)
+        // and is not moving. A scene without a slide-out menu has nothing to close.
+        if(!moveScrollBar && scrollMenu != null && scrollMenu.transform.position == needPos)
         {
             MenuOpenOrClose();
         }
@@ -567,8 +567,7 @@ public class GameButtonsPanel : MonoBehaviour
     {
         float elapsedTime = 0;
 
-        // The loop stops before t reaches 1 and does not snap at the end, so the panel can stop
-        // one frame short of endPosition.
+        // The loop stops before t reaches 1, so the panel is set to endPosition after it.
         while (elapsedTime < time)
         {
             var newVolume = Vector2.Lerp(startPosition, endPosition, (elapsedTime / time));
@@ -576,6 +575,7 @@ public class GameButtonsPanel : MonoBehaviour
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        scrollPanel.anchoredPosition = endPosition;
 
         if (GameLogicDifference.Instance)
             GameLogicDifference.Instance.moving = false;
@@ -599,6 +599,7 @@ public class GameButtonsPanel : MonoBehaviour
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        scroll.normalizedPosition = endPosition;
 
         if (GameLogicDifference.Instance)
             GameLogicDifference.Instance.moving = false;
@@ -697,7 +698,7 @@ public class GameButtonsPanel : MonoBehaviour
         {
             if (hintedObject)
             {
-                hintedObject.GetComponent<PickItem>().lassoGO = tmpOval;
+                hintedObject.GetComponent<PickItem>().lassoGO = null;
                 hintedObject = null;
             }
 

@@ -173,9 +173,8 @@ public class GameLogicDifference : MonoBehaviour {
 		int n;
 		for (int i = 0; i < countDiff; i++) {
 			do {
-				// The upper bound is exclusive for ints, so the last remaining entry is never
-				// chosen.
-				n = Random.Range (0, levelRight.Count - 1);
+				// The upper bound is exclusive for ints, so every remaining entry can be chosen.
+				n = Random.Range (0, levelRight.Count);
 			} 
 			while (levelRight [n] == null);
 			levelRight [n].SetActive (true);
@@ -216,11 +215,11 @@ public class GameLogicDifference : MonoBehaviour {
 				
 				int levelState = PlayerPrefs.GetInt (SceneManager.GetActiveScene ().name, 0);
 
-				// Completion moves state from 0 to 1, and from any other value to 2.
+				// Completion moves state from 0 to 1, and from any other value one step on.
 				if (levelState == 0) {
 					PlayerPrefs.SetInt (SceneManager.GetActiveScene ().name, 1);
 				} else {
-					PlayerPrefs.SetInt (SceneManager.GetActiveScene ().name, 2);
+					PlayerPrefs.SetInt (SceneManager.GetActiveScene ().name, levelState + 1);
 				}
 
 				endScreen.SetActive (true);
@@ -243,8 +242,12 @@ public class GameLogicDifference : MonoBehaviour {
 	}
 
 	public void DifferenceHint () {
-		// The exclusive bound means the last selected element is never hinted.
-		int n = Random.Range (0, Instance.selectedElementsRight.Count - 1);
+		if (rightOval != null) {
+			CancelInvoke ("DestroyOvals");
+			DestroyOvals ();
+		}
+		// The bound is exclusive, so any selected element can be hinted.
+		int n = Random.Range (0, Instance.selectedElementsRight.Count);
 
 		GameObject elRight = Instance.selectedElementsRight [n].gameObject;
 
@@ -260,8 +263,8 @@ public class GameLogicDifference : MonoBehaviour {
 
 		GameButtonsPanel.Instance.ScrollMoveToObj (elRight);
 
-		// Hint ovals are removed after 3 seconds; a second hint within that time replaces the
-		// references, leaving the earlier ovals in place.
+		// Hint ovals are removed after 3 seconds; a second hint within that time removes the
+		// earlier ovals first.
 		Invoke ("DestroyOvals", 3f);
 	}
 

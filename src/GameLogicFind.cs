@@ -17,7 +17,7 @@ public class GameLogicFind : MonoBehaviour
     public List<GameObject> allActiveItems;
     public List<GameObject> selectedItems;
     public List<GameObject> activeItems;
-    private List<String> playedItemsNames;
+    private List<String> playedItemsNames = new List<String>();
 
     public List<GameObject> needPosition;
 
@@ -190,9 +190,9 @@ public class GameLogicFind : MonoBehaviour
         // This is a snapshot taken after needItems are added. Update ends the game when it reaches
         // zero.
         selectedItemsCount = selectedItems.Count;
-        // Played picture names are read before shuffling, so they do not depend on the shuffled
-        // order.
-        playedItemsNames = ItemsHelper.GetElementsImageNames(selectedItems);
+        // Played picture names are added before shuffling, so they do not depend on the shuffled
+        // order. A random pick's history stays in the list, and each picture is listed once.
+        ItemsHelper.AddUniqueObjectImageNamesToList(playedItemsNames, selectedItems);
         ItemsHelper.RandomizeList(selectedItems);
 
         // Find corresponding words
@@ -467,9 +467,9 @@ public class GameLogicFind : MonoBehaviour
             List<List<GameObject>> duplicateCountItems = new List<List<GameObject>>();
             List<GameObject> singleCountItems = new List<GameObject>();
 
-            // Only the first maxItems of the merged list are examined, with manyElements first and
-            // onlyOneElements after.
-            List<GameObject> itemsToLookAtList = merge2list.GetRange(0, maxItems);
+            // Only the first maxItems of the merged list (or all of a shorter one) are examined,
+            // with manyElements first and onlyOneElements after.
+            List<GameObject> itemsToLookAtList = merge2list.GetRange(0, Mathf.Min(maxItems, merge2list.Count));
 
             //Process all other items
             while (itemsToLookAtList.Count > 0)
@@ -516,7 +516,7 @@ public class GameLogicFind : MonoBehaviour
             int shortCount = maxItems - selectedItems.Count;
             if (shortCount > 0 && singleCountItems.Count > 0)
             {
-                selectedItems.AddRange(singleCountItems.GetRange(0, shortCount));
+                selectedItems.AddRange(singleCountItems.GetRange(0, Mathf.Min(shortCount, singleCountItems.Count)));
             }
             #endregion
             // The new picks' picture names are added to the played list. SavePlayedItemsToPrefs

@@ -83,7 +83,7 @@ public class GenerationItems : MonoBehaviour {
                         }
                     }
 
-                    var itm = Instantiate(tmp, posObj, new Quaternion(0, 0, 0, 0));
+                    var itm = Instantiate(tmp, posObj, Quaternion.identity);
                     itm.transform.SetParent(canvas.transform);
 
                     var rtm = itm.GetComponent<RectTransform>();

@@ -71,7 +71,7 @@ public class HolderResizer : MonoBehaviour
         // A one-character placeholder keeps the measured height independent of the current score
         // text, which is restored afterwards.
         Score.GetComponent<Text>().text = "0";
-        Score.GetComponent<RectTransform>().sizeDelta = new Vector2(RealSize.x, Multi.GetComponent<Text>().preferredHeight);
+        Score.GetComponent<RectTransform>().sizeDelta = new Vector2(RealSize.x, Score.GetComponent<Text>().preferredHeight);
         Score.GetComponent<Text>().text = tmpScoreText;
         Score.GetComponent<RectTransform>().localPosition = new Vector2(0.5f * RealSize.x, 0.66f * RealSize.y);
 

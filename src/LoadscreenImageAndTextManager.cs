@@ -175,6 +175,8 @@ public class LoadscreenImageAndTextManager : MonoBehaviour
 					currentKeypointIndex++;
 	
 						StartAnimationCoroutine();
+					// The next keypoint has taken over; this one moves no further.
+					yield break;
 				}
 
 				if (currentKeypoint.isFixed)

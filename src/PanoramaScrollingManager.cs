@@ -45,8 +45,8 @@ public class PanoramaScrollingManager : MonoBehaviour
 
     void Start()
     {
-        // The start lists skip null entries, but CalculateAspect reads them by button index, so a
-        // null before other buttons makes them read the wrong start value.
+        // CalculateAspect reads the start lists by button index, so a null entry keeps its place
+        // with a zero value.
         distance = new float[buttonsArray.Count];
         scaler = GameObject.Find("LevelCanvas").GetComponent<CanvasScaler>();
 
@@ -56,6 +56,11 @@ public class PanoramaScrollingManager : MonoBehaviour
             {
                 buttonsStartPosition.Add(buttonsArray[i].GetComponent<RectTransform>().anchoredPosition);
                 sizeStartValue.Add(buttonsArray[i].GetComponent<RectTransform>().sizeDelta);
+            }
+            else
+            {
+                buttonsStartPosition.Add(Vector2.zero);
+                sizeStartValue.Add(Vector2.zero);
             }
         }
     }
@@ -70,7 +75,7 @@ public class PanoramaScrollingManager : MonoBehaviour
                 StartCoroutine(CalculateAspect());
         }
 
-        // The vertical limit is worked out again whenever the canvas scale changes.
+        // The vertical limit is worked out again whenever the canvas scale or the zoom changes.
         if (scaler.scaleFactor != currentScaleFactor)
             CalculateOffset();
 
@@ -133,6 +138,7 @@ public class PanoramaScrollingManager : MonoBehaviour
                     buttonsArray[i].GetComponent<RectTransform>().localScale = Vector3.one * kZoom;
             }
         }
+        CalculateOffset();
     }
     #endregion CalculateAspect
 

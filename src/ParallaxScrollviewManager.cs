@@ -93,6 +93,9 @@ public class ParallaxScrollviewManager : MonoBehaviour
         // set horizontal position for additional parallax objects ( clouds e.t.c. ):
         foreach (GameObject obj in buttonsArray)
         {
+            // An empty slot has nothing to place.
+            if (obj == null)
+                continue;
             // Pushes each object outward in proportion to the layer speed. Because x becomes x *
             // speed, an object at x = 1000 with speed 1.32 ends up at 1320, which lines it up with
             // the faster scroll.
@@ -104,13 +107,17 @@ public class ParallaxScrollviewManager : MonoBehaviour
         // save original size and position for every object:
         for (int id = 0; id < buttonsArray.Count; id++)
         {
-            // A null slot is skipped, so buttonsStartPosition is shorter than buttonsArray. After
-            // that, an index into one list and the same index into the other refer to different
-            // objects.
+            // A null slot keeps its place with a zero value, so both lists stay indexed like
+            // buttonsArray.
             if (buttonsArray[id] != null)
             {
                 buttonsStartPosition.Add(buttonsArray[id].GetComponent<RectTransform>().anchoredPosition);
                 sizeStartValue.Add(buttonsArray[id].GetComponent<RectTransform>().sizeDelta);
+            }
+            else
+            {
+                buttonsStartPosition.Add(Vector2.zero);
+                sizeStartValue.Add(Vector2.zero);
             }
         }
     }
@@ -217,6 +224,8 @@ public class ParallaxScrollviewManager : MonoBehaviour
                 buttonsArray[id].GetComponent<RectTransform>().sizeDelta = sizeStartValue[id] * kZoom;
             }
         }
+        // The vertical offset depends on kZoom too.
+        CalculateOffset();
     }
 
     /// <summary>

@@ -89,15 +89,14 @@ public class PlaceIngridientsController : MonoBehaviour
         if (endGame == false)
         {
             sec += Time.deltaTime;
-            // Minutes roll over by resetting sec to zero, so the fraction of a second past 60 is
-            // dropped on each rollover.
+            // Minutes roll over by taking 60 from sec, so the fraction of a second past 60 is kept.
             if (sec >= 60)
             {
-                sec = 0;
+                sec -= 60;
                 min++;
             }
-            // Example: min = 2, sec = 7.6 shows "02:08", because "00" rounds the float seconds.
-            time.text = min.ToString("00") + ":" + sec.ToString("00");
+            // Example: min = 2, sec = 7.6 shows "02:07": whole seconds only.
+            time.text = min.ToString("00") + ":" + Mathf.FloorToInt(sec).ToString("00");
         }
     }
 
@@ -144,13 +143,15 @@ public class PlaceIngridientsController : MonoBehaviour
 
     IEnumerator FireCoroutine(float sec)
     {
-        // Indices 2 * (itemsAtPlace - 1) and the next one, i.e. two flames per placed item.
-        for (int i = (itemsAtPlace - 1) * 2; i < (itemsAtPlace - 1) * 2 + 2; i++)
+        // Indices 2 * (itemsAtPlace - 1) and the next one, i.e. two flames per placed item; the
+        // same two are switched off, even if another item is placed during the wait.
+        int firstFire = (itemsAtPlace - 1) * 2;
+        for (int i = firstFire; i < firstFire + 2; i++)
         {
             smallFire[i].SetActive(true);
         }
         yield return new WaitForSeconds(sec);
-        for (int i = (itemsAtPlace - 1) * 2; i < (itemsAtPlace - 1) * 2 + 2; i++)
+        for (int i = firstFire; i < firstFire + 2; i++)
         {
             smallFire[i].SetActive(false);
         }
@@ -159,9 +160,10 @@ public class PlaceIngridientsController : MonoBehaviour
     IEnumerator OnMouseExitCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        Instance = this;
-        if (TransformKeys.Instance)
+        // Only when no other slot was entered meanwhile.
+        if (TransformKeys.Instance && TransformKeys.Instance.mouseOverPosition == gameObject)
         {
+            Instance = this;
             TransformKeys.Instance.mouseOverPosition = null;
         }
     }

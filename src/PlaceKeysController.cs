@@ -34,9 +34,10 @@ public class PlaceKeysController : MonoBehaviour
     System.Collections.IEnumerator OnMouseExitCoroutine()
     {
         yield return new WaitForEndOfFrame();
-        Instance = this;
-        if (TransformKeys.Instance)
+        // Only when no other slot was entered meanwhile.
+        if (TransformKeys.Instance && TransformKeys.Instance.mouseOverPosition == gameObject)
         {
+            Instance = this;
             TransformKeys.Instance.mouseOverPosition = null;
         }
     }

@@ -41,7 +41,8 @@ public class PremenuManager : MonoBehaviour
     private float alpha;
     private float scale;
     /// <summary>
-    /// Set by a skip click. It ends both fade loops in MoveToCenter early.
+    /// Set when the next scene starts loading, by a skip click or the timer. It ends both fade
+    /// loops in MoveToCenter early.
     /// </summary>
     private bool press;
 
@@ -71,11 +72,10 @@ public class PremenuManager : MonoBehaviour
     /// </summary>
     void Update()
     {
-        // A click does nothing until readyToSkip is set. Each accepted click starts another
-        // LoadNextScene.
+        // A click does nothing until readyToSkip is set, nor once the next scene is on its way.
         if (Input.GetButtonDown("Fire1"))
         {
-            if(readyToSkip)
+            if(readyToSkip && !press)
             {
                 press = true;
                 StartCoroutine(LoadNextScene());
@@ -94,7 +94,7 @@ public class PremenuManager : MonoBehaviour
     {
         readyToSkip = value;
         // Every call starts another 10-second auto-advance timer, in addition to any timer that is
-        // already running.
+        // already running; only the first load that starts goes ahead.
         StartCoroutine(WaitTimeBeforeLoadNextScene());
     }
 
@@ -133,9 +133,13 @@ public class PremenuManager : MonoBehaviour
     /// </summary>
     private IEnumerator WaitTimeBeforeLoadNextScene()
     {
-        // Moves on automatically after 10 seconds. This can overlap with a skip-triggered load.
+        // Moves on automatically after 10 seconds, unless a skip has already started the load.
         yield return new WaitForSeconds(10);
-        StartCoroutine(LoadNextScene());
+        if (!press)
+        {
+            press = true;
+            StartCoroutine(LoadNextScene());
+        }
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ public class PuzzlePick : MonoBehaviour {
         {	//	80044. Exception after answer - no second on the line - (ID 13891666)
             for (int i = 0; i < GameLogicPuzzle.Instance.allActiveItems.Count; i++)
             {
-                var puzz = GameLogicPuzzle.Instance.allActiveItems[i].gameObject;
+                var puzz = GameLogicPuzzle.Instance.allActiveItems[i];
                 if(null != puzz)
                 {
                     puzzles.Add(puzz);

@@ -55,10 +55,10 @@ public class RepositoryCatcher : MonoBehaviour
             sec += Time.deltaTime;
             if (sec >= 60)
             {
-                sec = 0;
+                sec -= 60;
                 min++;
             }
-            time.text = min.ToString("00") + ":" + sec.ToString("00");
+            time.text = min.ToString("00") + ":" + Mathf.FloorToInt(sec).ToString("00");
         }
     }
 
@@ -173,11 +173,11 @@ public class RepositoryCatcher : MonoBehaviour
                     centralPoint += corner;
                 }
                 centralPoint /= corners.Length;
-                // Item centres are turned into tray-local space so they compare with the pointer,
-                // both measured from the tray's bottom-left corner.
+                // Item centres are turned into tray-local space (from the pivot), then measured from
+                // the tray's bottom-left corner like the pointer.
                 Vector3 posInRepo = repoRect.InverseTransformPoint(centralPoint);
-                float x1 = posInRepo.x;
-                float y1 = posInRepo.y;
+                float x1 = posInRepo.x + repoRect.pivot.x * repoRect.rect.width;
+                float y1 = posInRepo.y + repoRect.pivot.y * repoRect.rect.height;
                 if (x1 < 0 || x1 > repoRect.rect.width || y1 < 0 || y1 > repoRect.rect.height)
                 {
                     NortevikUtils.NortevikDebugOut("REPO_CATCHER : item OUT of the repo name=" + name + "  positionInRepo=" + posInRepo);

@@ -619,6 +619,9 @@ public class SetupLoadscreenSceneManager : MonoBehaviour
         /// Parsing key frame child nodes:
         foreach (XmlNode childNode in currentXmlNode.ChildNodes)
         {
+            // Only elements are key frames; a comment or text node has no attributes.
+            if (childNode.NodeType != XmlNodeType.Element)
+                continue;
             bool isTime = false;
             int takeFlag = 0;
             int dxFlag = 0;

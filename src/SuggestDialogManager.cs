@@ -91,6 +91,8 @@ public class SuggestDialogManager : MonoBehaviour
   /// </summary>
   public void OpenDialog(DialogType type) {
       gameObject.SetActive(true);
+      // A close still fading out must not deactivate the dialog opened again.
+      StopAllCoroutines();
 
       currentType = type;
       SetupDialog(currentType);

@@ -50,11 +50,10 @@ public class TAGsManager :  MonoBehaviour {
             FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task => {
                 var dependencyStatus = task.Result;
                 if (dependencyStatus == Firebase.DependencyStatus.Available) {
-                    firebaseIsInitialized = true;
-                    
                     // Defaults must be set before fetching so keys missing on the server still
-                    // resolve to these values.
+                    // resolve to these values, and before lookups go to Firebase.
                     FirebaseRemoteConfig.SetDefaults(_defaultValues);
+                    firebaseIsInitialized = true;
                     
                     InitializeFirebaseComponents();
                 } else {

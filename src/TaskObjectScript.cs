@@ -82,8 +82,8 @@ public class TaskObjectScript : MonoBehaviour
                 int dPos = text.IndexOf("%d");
                 int atPos = text.IndexOf("%@");
                 // Falls back to the default pattern when the item placeholder is missing, or the
-                // number placeholder is missing for more than 5 pairs.
-                if ((dPos == -1 && num > 5) || atPos == -1)
+                // number placeholder is missing for 5 pairs or more.
+                if ((dPos == -1 && num >= 5) || atPos == -1)
                 {
                     text = "%d pairs of %@";
                     dPos = 0;

@@ -294,6 +294,8 @@ public class TextPanelWorker : MonoBehaviour
 
 		// The first item always stays on row one, even when it is wider than the panel on its own.
 		float firstStringAccumLength = _wordsList[0].GetComponent<RectTransform>().sizeDelta.x;
+		_actualStringsCount = 1;
+		_indexOfFirstWordOnSecondString = -1;
 
 		for (int i = 1; i < _wordsList.Count; i++)
 		{
@@ -424,8 +426,8 @@ public class TextPanelWorker : MonoBehaviour
 
 				var wordsOnSecondString = _wordsList.Count - _indexOfFirstWordOnSecondString;
 				var secondStringLength = 0f;
-				// Drops items from the end of row two until the row is narrower than the panel. At
-				// least one item is always kept, even if it is too wide.
+				// Drops items from the end of row two until the row is narrower than the panel, and
+				// measures what is left. At least one item is always kept, even if it is too wide.
 				do
 				{
 					secondStringLength = GetWordsLength(_indexOfFirstWordOnSecondString,
@@ -438,7 +440,9 @@ public class TextPanelWorker : MonoBehaviour
 
 					if (wordsOnSecondString > 1)
 						wordsOnSecondString -= 1;
-				} while (wordsOnSecondString > 1);
+					else
+						break;
+				} while (true);
 				
 				x = (_textPanelSize.x - secondStringLength) / 2;
 				for (int i = _indexOfFirstWordOnSecondString; i < _indexOfFirstWordOnSecondString + wordsOnSecondString; i++)

@@ -69,12 +69,17 @@ public class TransformKeys : MonoBehaviour
         cvsGrp.interactable = true;
 
         // The key only moves when it is dropped on a different slot. Dropping it on the slot it
-        // already occupies falls through to the return path below.
-        if (mouseOverPosition != null && myCurrentPlace != mouseOverPosition)
+        // already occupies falls through to the return path below. A release while the key
+        // still glides (no drag started) changes nothing.
+        if (isTargetable && mouseOverPosition != null && myCurrentPlace != mouseOverPosition)
         {
             if (myCurrentPlace != null)
             {
-                myCurrentPlace.GetComponent<PlaceKeysController>().keyAtThePlace = null;
+                PlaceKeysController currentPlace = myCurrentPlace.GetComponent<PlaceKeysController>();
+                if (currentPlace != null)
+                {
+                    currentPlace.keyAtThePlace = null;
+                }
                 myCurrentPlace = null;
             }
             PlaceKeysController placeController = mouseOverPosition.GetComponent<PlaceKeysController>();
@@ -107,7 +112,7 @@ public class TransformKeys : MonoBehaviour
         {
             if (isTargetable)
             {
-                if (myCurrentPlace != null)
+                if (myCurrentPlace != null && myCurrentPlace.GetComponent<PlaceKeysController>() != null)
                 {
                     Debug.Log("keyAtThePlace = null ");
                     myCurrentPlace.GetComponent<PlaceKeysController>().keyAtThePlace = null;
@@ -134,6 +139,9 @@ public class TransformKeys : MonoBehaviour
         }
         this.gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 
+        // A key displaced while it still glides into a slot turns back at once.
+        StopAllCoroutines();
+        isTargetable = true;
         StartCoroutine(MoveToStart(startPosKey, ui));
     }
 
@@ -143,7 +151,8 @@ public class TransformKeys : MonoBehaviour
     {
         
             // While a glide is running isTargetable stays false. This blocks new drags, and any
-            // glide started meanwhile does nothing.
+            // glide started meanwhile does nothing, except the return of BackToStart, which stops
+            // the running glide first.
             if (isTargetable)
             {
 

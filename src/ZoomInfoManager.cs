@@ -124,6 +124,7 @@ public class ZoomInfoManager : MonoBehaviour
     {
         // Stops any pending timeline so CloseButton is not entered twice by an auto close.
         StopAllCoroutines();
+        readyToClose = false;
         gameObject.GetComponent<PanelFadeAnimationScript>().hidePanel = true;
         StartCoroutine(ClosePanelAfterSecond());
         closeButton.GetComponent<Button>().interactable = false;

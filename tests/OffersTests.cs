@@ -121,7 +121,8 @@ public class OffersTests
     {
         Start(before: () => PlayerPrefs.SetInt("ScenesPlayedFromLastAD", 2), platform: RuntimePlatform.Android);
         var requests = Debug.Lines.Where(l => l.StartsWith("Answers.LogCustom Request Interstitial")).ToList();
-        Assert.Equal(new[] { "Answers.LogCustom Request InterstitialLowAd", "Answers.LogCustom Request InterstitialHighAd", "Answers.LogCustom Request InterstitialHighestAd" }, requests);
+        // Each failure asks for the next tier on the main thread, in the following frame.
+        Assert.Equal(new[] { "Answers.LogCustom Request InterstitialHighestAd", "Answers.LogCustom Request InterstitialHighAd", "Answers.LogCustom Request InterstitialLowAd" }, requests);
         var before = GameLogicFind.Instance;
         AppController.Instance.MoveToLevel(3, true);
         UnityHost.RunSeconds(0.5f);

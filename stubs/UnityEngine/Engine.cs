@@ -213,6 +213,7 @@ namespace UnityEngine
         }
 
         internal static void ScheduleInvoke(MonoBehaviour mb, string method, float t) => invokes.Add((mb, method, Time.time + t));
+        internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.owner == mb && i.method == method);
 
         // ---- the frame ----
         internal static void Frame()

@@ -864,7 +864,7 @@ namespace lannebex.domain
                 }
             }
 
-            if (SceneManager.GetActiveScene().name.Equals("Menu"))
+            if (SceneManager.GetActiveScene().name.Equals("MainMenu"))
             {
                 GameObject Shop = GameObject.Find("Shop");
                 if (null != Shop)
@@ -890,9 +890,9 @@ namespace lannebex.domain
         {
             // Moving to level 1 from any scene other than build index 0 crossfades from the level
             // track back to the menu track. The crossfade only happens when the two clips differ.
-            if (levelNum == 1 && SceneManager.GetActiveScene().buildIndex != 0)
+            if (levelNum == 1)
             {
-                if (Instance.AudioManager.BackgroundSource.clip != null && Instance.AudioManager.BackgroundSource.clip.name != Instance.AudioManager.MenuSource.clip.name)
+                if (SceneManager.GetActiveScene().buildIndex != 0 && Instance.AudioManager.BackgroundSource.clip != null && Instance.AudioManager.BackgroundSource.clip.name != Instance.AudioManager.MenuSource.clip.name)
                 {
                     this.AudioManager.fadeOut(this.AudioManager.BackgroundSource, 1.0f, 0f);
                     this.AudioManager.fadeIn(this.AudioManager.MenuSource, 2.0f, 0f);
