@@ -110,10 +110,17 @@ public class OffersTests
         UnityHost.RunSeconds(0.5f);
         Assert.Equal(0, AppController.Instance.ScenesPlayedFromLastAD);
         Assert.True(before);
+        // Tapping the ad leaves the game; the level loads once the ad is closed.
+        InterstitialAd.LeaveShownAd();
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(before);
         InterstitialAd.CloseShownAd();
         UnityHost.RunSeconds(0.5f);
         Assert.False(before);
         Assert.Equal("LevelRoom", SceneManager.GetActiveScene().name);
+        var after = GameLogicFind.Instance;
+        UnityHost.RunSeconds(0.5f);
+        Assert.True(after);
     }
 
     [Fact]

@@ -122,5 +122,12 @@ public class ShopTests
         offer.OpenDialog(SuggestDialogManager.DialogType.FastHint);
         offer.ButtonCancelPressed();
         Assert.Null(GameObject.Find("InstantHintBonusDialog"));
+
+        // Opened again while it still fades out, it stays open and keeps the level's clicks off.
+        UnityHost.RunSeconds(0.3f);
+        offer.OpenDialog(SuggestDialogManager.DialogType.Skip);
+        UnityHost.RunSeconds(1f);
+        Assert.True(offer.gameObject.activeSelf);
+        Assert.True(GameLogicFind.Instance.ignoreClickCounting);
     }
 }

@@ -197,10 +197,21 @@ public class StoryTests
         UnityHost.RunSeconds(1.5f);
         Assert.Equal("Premenu", SceneManager.GetActiveScene().name);
         UnityHost.RunSeconds(1f);
+        // Three taps and the timer load the next scene once.
+        UnityHost.Click(new Vector2(500, 400));
+        UnityHost.Click(new Vector2(500, 400));
         UnityHost.Click(new Vector2(500, 400));
         UnityHost.RunSeconds(1.5f);
         Assert.Equal("LevelHall", SceneManager.GetActiveScene().name);
         Assert.Equal(2, AppController.Instance.LevelToLoad);
+        Assert.Equal(1, AppController.Instance.ScenesPlayedFromLastAD);
+
+        // From the first screen straight to the menu, its music already playing.
+        Premenu(false);
+        AppController.Instance.MoveToLevel(1, false);
+        UnityHost.RunSeconds(0.5f);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        TestGame.NoExceptions();
 
         Premenu(false);
         UnityHost.RunSeconds(10.5f);

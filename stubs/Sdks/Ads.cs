@@ -1,6 +1,7 @@
 // Plain stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): there is no ad network
 // here, so every LoadAd ends in OnAdFailedToLoad, unless a test's own call to
-// InterstitialAd.AllowAdsToLoad lets ads load; then Show opens the ad and CloseShownAd closes it.
+// InterstitialAd.AllowAdsToLoad lets ads load; then Show opens the ad, LeaveShownAd taps it and
+// CloseShownAd closes it.
 using System;
 using System.Collections.Generic;
 using GoogleMobileAds.Api.Mediation;
@@ -34,6 +35,8 @@ namespace GoogleMobileAds.Api
         public static void AllowAdsToLoad(bool allow) { adsLoad = allow; }
         /// <summary>Closes the ad on screen, as the player would.</summary>
         public static void CloseShownAd() { var s = shown; shown = null; s?.OnAdClosed?.Invoke(s, EventArgs.Empty); }
+        /// <summary>The player taps the ad on screen and leaves for its page; the ad stays shown.</summary>
+        public static void LeaveShownAd() { shown?.OnAdLeavingApplication?.Invoke(shown, EventArgs.Empty); }
 
         readonly string unitId;
         bool loaded;
