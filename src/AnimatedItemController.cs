@@ -126,14 +126,14 @@ public class AnimatedItemController : MonoBehaviour
 		deviceWidth = Screen.width;
 		// check scaling zoom of background image if available
 		if (!isPanorama && GameObject.Find ("BackgroundArt") != null) {
-			// Non-panorama: kZoom is replaced by the background zoom and the rect is resized by the
-			// change from the last zoom, so the size stays the original size times the zoom.
-			float newZoom = GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
-			thisRect.sizeDelta *= newZoom / kZoom;
-			kZoom = newZoom;
-		} else if (GameObject.Find ("BackgroundArt") != null) {
-			// Panorama: kZoom follows the background zoom; the rect keeps its size.
+			// Non-panorama: kZoom is replaced by the background zoom and the rect is resized. Each
+			// further resolution change multiplies sizeDelta again, e.g. zoom 1.5 twice gives
+			// 2.25x.
 			kZoom = GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
+			thisRect.sizeDelta *= kZoom;
+		} else if (GameObject.Find ("BackgroundArt") != null) {
+			// Panorama: zoom compounds into kZoom instead, e.g. 1 then 1.5 twice gives 2.25.
+			kZoom *= GameObject.Find ("BackgroundArt").GetComponent<LevelController> ().kZoom;
 		}
 	}
 

@@ -88,9 +88,15 @@ public class HintTests
         Assert.Equal("2", level.Scope.text);
         Assert.False(entry.ButtonScript.interactable);
 
+        // Without a slide-out menu in the scene the scope button still answers.
+        GameButtonsPanel.Instance.scrollMenu = null;
         AppController.Instance.nortevikPlayer.FeaturePreviewHint = 0;
         GameButtonsPanel.Instance.OnButtonClickScope();
         Assert.Equal("Preview hints are used up", GameButtonsPanel.Instance.DialogGO.GetComponent<SuggestDialogManager>().Text1.GetComponent<Text>().text);
+
+        // A panel with no hint button still lists the level's items.
+        level = Start(l => l.Buttons.GetComponent<GUIPanelResizer>().HintButton = null);
+        Assert.NotNull(level.Panel.GetElementWithName("book", false));
     }
 
     [Fact]

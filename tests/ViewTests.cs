@@ -94,7 +94,8 @@ public class ViewTests
             panorama = levelPanel.AddComponent<PanoramaScrollingManager>();
             panorama.scrollPanel = (RectTransform)scroll.transform;
             panorama.center = (RectTransform)TestGame.UI("Center", levelPanel).transform;
-            panorama.buttonsArray.AddRange(new[] { near, far });
+            // An empty slot in the inspector lists keeps the other entries in place.
+            panorama.buttonsArray.AddRange(new[] { near, null, far });
             panorama.sizeBG = new Vector2(8000, 2000);
 
             var layer = TestGame.UI("Clouds", l.LevelCanvas, typeof(ParallaxScrollviewManager));
@@ -102,8 +103,10 @@ public class ViewTests
             parallax = layer.GetComponent<ParallaxScrollviewManager>();
             parallax.scrollPanel = (RectTransform)TestGame.UI("LayerPanel", layer).transform;
             cloud = TestGame.UI("Cloud", parallax.scrollPanel.gameObject, new Vector2(1000, 0), new Vector2(50, 50));
-            parallax.buttonsArray.Add(cloud);
+            parallax.buttonsArray.AddRange(new[] { null, cloud });
             parallax.parallaxValue = 0.2f;
+            parallax.sizeBG = new Vector2(0, 2000);
+            parallax.center = panorama.center;
         });
         UnityHost.Step(6);
         Assert.Equal(-3500f, ((RectTransform)far.transform).anchoredPosition.x, 1);
@@ -114,6 +117,15 @@ public class ViewTests
         Assert.Equal(110f, panorama.scrollPanel.anchoredPosition.y, 1);
         Assert.Equal(1320f, ((RectTransform)cloud.transform).anchoredPosition.x, 1);
         Assert.Equal(-100f * 1.32f, parallax.scrollPanel.anchoredPosition.x, 1);
+        Assert.Equal(110f, parallax.offset, 1);
+
+        // A zoom at the same scale factor moves the vertical limits with it.
+        UnityHost.SetScreen(2048, 1536, 96f);
+        UnityHost.Step(6);
+        Assert.Equal(600f, ((RectTransform)near.transform).anchoredPosition.x, 1);
+        Assert.Equal(220f, panorama.offset, 1);
+        Assert.Equal(220f, parallax.offset, 1);
+        TestGame.NoExceptions();
     }
 
     [Fact]
@@ -145,7 +157,7 @@ public class ViewTests
     [Fact]
     public void AnAnimatedItemPlaysItsKeypointsAndSpriteFrames()
     {
-        AnimatedItemController looped = null, triggered = null, frames = null;
+        AnimatedItemController looped = null, triggered = null, frames = null, wheel = null;
         Start(l =>
         {
             var a = TestGame.UI("Bird", l.Items, new Vector2(0, 0), new Vector2(50, 50), typeof(Image));
@@ -161,6 +173,16 @@ public class ViewTests
             frames.animationSpritesList.AddRange(new[] { TestGame.Sprite("f0"), TestGame.Sprite("f1") });
             frames.frameDelayList.AddRange(new[] { 10, 50 });
             frames.isLooped = false;
+            wheel = TestGame.UI("Wheel", l.Items, typeof(Image)).AddComponent<AnimatedItemController>();
+            wheel.xmlPath = "Animations/items";
+            wheel.objectIndex = 2;
+            wheel.isLooped = false;
+            wheel.animationSpritesList.AddRange(new[] { TestGame.Sprite("w0"), TestGame.Sprite("w1") });
+            wheel.frameDelayList.AddRange(new[] { 10, 10 });
+            // An index past the file's objects gives an item with no moves.
+            var none = TestGame.UI("None", l.Items, typeof(Image)).AddComponent<AnimatedItemController>();
+            none.xmlPath = "Animations/items";
+            none.objectIndex = 9;
         });
         var bird = (RectTransform)looped.transform;
         // Out to x 100 at half alpha, back, and again: the loop repeats.
@@ -179,6 +201,8 @@ public class ViewTests
         Assert.Equal(1f, triggered.GetComponent<Image>().color.a, 2);
         Assert.Equal(2f, triggered.transform.localScale.x, 2);
         Assert.Equal(90f, triggered.transform.eulerAngles.z, 0);
+        // A first keypoint with no x or y leaves the item where it stands.
+        Assert.Equal(Vector2.zero, ((RectTransform)triggered.transform).anchoredPosition);
 
         frames.triggerActive = true;
         UnityHost.Step();
@@ -187,6 +211,19 @@ public class ViewTests
         Assert.Equal("f1", frames.GetComponent<Image>().sprite.name);
         UnityHost.RunSeconds(1f);
         Assert.Equal("f1", frames.GetComponent<Image>().sprite.name);
+        // Once played, the frames stay on the last one.
+        frames.triggerActive = true;
+        UnityHost.RunSeconds(0.2f);
+        Assert.Equal("f1", frames.GetComponent<Image>().sprite.name);
+
+        // One trigger plays the frames and the moves: a turn of 12.5 degrees, then down on y alone.
+        wheel.triggerActive = true;
+        UnityHost.RunSeconds(1.5f);
+        Assert.Equal("w1", wheel.GetComponent<Image>().sprite.name);
+        Assert.Equal(12.5f, wheel.transform.eulerAngles.z, 1);
+        Assert.Equal(0f, ((RectTransform)wheel.transform).anchoredPosition.x, 2);
+        Assert.Equal(-50f, ((RectTransform)wheel.transform).anchoredPosition.y, 1);
+        TestGame.NoExceptions();
     }
 
     [Fact]
@@ -203,7 +240,9 @@ public class ViewTests
             holder = TestGame.UI("ScoreHolder", l.GuiCanvas);
             var h = holder.AddComponent<HolderResizer>();
             h.Score = TestGame.Label(holder, "S").gameObject;
+            h.Score.GetComponent<Text>().fontSize = 40;
             h.Multi = TestGame.Label(holder, "M").gameObject;
+            h.Multi.GetComponent<Text>().fontSize = 10;
             h.TimerBar = TestGame.UI("Bar", holder, typeof(Image));
         });
         Assert.Equal(new Vector2(1728, 0), ((RectTransform)puzzle.transform).sizeDelta);
@@ -211,6 +250,10 @@ public class ViewTests
         Assert.False(holder.activeSelf);
         Assert.Equal(new Vector2(200, 40), ((RectTransform)holder.transform).sizeDelta);
         Assert.Equal(new Vector3(1024 * 0.99f - 200, 768 * 0.99f - 40, 0), holder.transform.position);
+        // The score box is as high as the score's own text.
+        var score = holder.transform.Find("S").GetComponent<Text>();
+        score.text = "0";
+        Assert.Equal(score.preferredHeight, ((RectTransform)score.transform).sizeDelta.y);
 
         var menu = TestGame.UI("PopupMenu", level.GuiCanvas);
         var p = menu.AddComponent<PopupMenuPanelResizer>();
