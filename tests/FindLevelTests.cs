@@ -43,6 +43,10 @@ public class FindLevelTests
         Assert.Contains(level.Item("thing10"), GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems));
         Assert.Contains(level.Item("thing11"), GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems));
 
+        // A level with fewer pictures than it asks for plays them all.
+        level = Start(new string[0], null, Room);
+        Assert.Equal(6, GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems).Distinct().Count());
+
         // Unplayed pictures are picked at random, not in the order the level lists them.
         var fresh = Enumerable.Range(0, 15).Select(i => ("new" + i, "new" + i)).ToArray();
         var sets = Enumerable.Range(1, 4).Select(seed =>
@@ -52,6 +56,13 @@ public class FindLevelTests
             return string.Join(",", GameLogicFind.Instance.selectedItems.Concat(GameLogicFind.Instance.activeItems).Select(i => i.name).OrderBy(n => n));
         }).ToList();
         Assert.True(sets.Distinct().Count() > 1, sets[0]);
+
+        // Two items with one picture are one played picture.
+        TestGame.Boot();
+        Start(new[] { "key", "key2" }, null, ("key", "key"), ("key2", "key"));
+        GameLogicFind.Instance.SavePlayedItemsToPrefs();
+        Assert.Equal(",key,", PlayerPrefs.GetString("PlayedItems_3"));
+        Assert.Equal(1, AppController.GetPlayedItemsCountForLevel(3));
     }
 
     [Fact]
@@ -64,6 +75,11 @@ public class FindLevelTests
         Assert.InRange(words.Length, 3, 29);
         Assert.Equal(2, words.Select(w => w.transform.localPosition.y).Distinct().Count());
         Assert.Equal(words.Length, GameLogicFind.Instance.activeItems.Count);
+
+        // Down to one entry, the panel lays it out on one row.
+        foreach (var w in words.Skip(1)) level.Panel.removeComponent(w.gameObject);
+        level.Panel.ArrangeWords();
+        TestGame.NoExceptions();
     }
 
     [Fact]
