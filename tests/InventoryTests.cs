@@ -77,6 +77,10 @@ public class InventoryTests
     {
         StartFindLevel("LevelRoom", "book");
         var key = PickKeyIntoTray();
+        // The same tray with its pivot at its centre.
+        var tray = (RectTransform)repo.transform;
+        tray.pivot = new Vector2(0.5f, 0.5f);
+        tray.anchoredPosition += new Vector2(tray.rect.width, tray.rect.height) / 2;
 
         // A drop beside the target, or on a target that waits for another item, goes back to the tray.
         foreach (var (to, waitID) in new[] { (OnTarget + new Vector2(200, 0), "key"), (OnTarget, "lamp") })

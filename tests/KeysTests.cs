@@ -32,7 +32,7 @@ public class KeysTests
         });
     }
 
-    void Drop(GameObject key, GameObject place)
+    void Drop(GameObject key, GameObject place, float wait = 1.5f)
     {
         var tk = key.GetComponent<TransformKeys>();
         tk.OnMouseDown();
@@ -40,7 +40,7 @@ public class KeysTests
         UnityHost.Step();
         place.SendMessageStandIn("OnMouseEnter");
         tk.OnMouseUp();
-        UnityHost.RunSeconds(1.5f);
+        UnityHost.RunSeconds(wait);
     }
 
     void Airplane() => Start("Airplane", l =>
@@ -60,11 +60,16 @@ public class KeysTests
     public void KeysGlideIntoPlacesAndTheRightThreeEndTheAirplaneLevel()
     {
         Airplane();
-        Drop(keys[1], places[0]);
-        Assert.Same(places[0].transform, keys[1].transform.parent);
+        // Let go over the place from the tray, the key glides in.
+        var glider = keys[1].GetComponent<TransformKeys>();
+        glider.OnMouseDown();
+        places[0].SendMessageStandIn("OnMouseEnter");
+        glider.OnMouseUp();
+        UnityHost.Step();
         Assert.Same(keys[1], places[0].GetComponent<PlaceKeysController>().keyAtThePlace);
 
-        Drop(keys[0], places[0]);
+        // A key dropped on the place while the last one still glides in sends that one home.
+        Drop(keys[0], places[0], 3f);
         Assert.Same(keys[0], places[0].GetComponent<PlaceKeysController>().keyAtThePlace);
         Assert.Same(repo.repoSlots[1].transform, keys[1].transform.parent);
 
@@ -77,6 +82,7 @@ public class KeysTests
 
         Drop(keys[0], places[1]);
         Drop(keys[1], places[0]);
+        Assert.Same(places[0].transform, keys[1].transform.parent);
         Assert.False(level.EndScreen.activeSelf);
         Drop(keys[2], places[2]);
         Assert.True(repo.endGame);
@@ -106,29 +112,40 @@ public class KeysTests
         {
             var potObject = TestGame.UI("pot", l.Items, new Vector2(200, 150), new Vector2(150, 150), typeof(Image), typeof(AudioSource), typeof(PlaceIngridientsController));
             pot = potObject.GetComponent<PlaceIngridientsController>();
-            pot.itemsCount = 2;
+            pot.itemsCount = 3;
             pot.textPanel = l.TextPanel; pot.time = TestGame.Label(potObject, "Clock"); pot.endScreen = l.EndScreen;
-            for (int i = 0; i < 2; i++) pot.smallFire.Add(TestGame.UI("smallFire" + i, l.Items));
+            for (int i = 0; i < 4; i++) pot.smallFire.Add(TestGame.UI("smallFire" + i, l.Items));
             pot.bigFire.Add(TestGame.UI("bigFire", l.Items));
-            foreach (var f in pot.smallFire.GetRange(0, 2)) f.SetActive(false);
+            foreach (var f in pot.smallFire) f.SetActive(false);
             pot.bigFire[0].SetActive(false);
-        }, "milk", "cocoa");
+        }, "milk", "cocoa", "sugar");
         Assert.Equal("Put all the ingredients in their places.", level.TextPanel.GetComponent<Text>().text);
 
         Drop(keys[0], pot.gameObject);
         Assert.True(pot.smallFire[1].activeSelf);
-        UnityHost.RunSeconds(1f);
+        // A second ingredient within two seconds lights its own fires; each pair goes out in turn.
+        Drop(keys[1], pot.gameObject, 1f);
         Assert.False(pot.smallFire[1].activeSelf);
+        Assert.True(pot.smallFire[3].activeSelf);
+        UnityHost.RunSeconds(1.5f);
+        Assert.DoesNotContain(pot.smallFire, f => f.activeSelf);
         Assert.False(pot.bigFire[0].activeSelf);
 
-        Drop(keys[1], pot.gameObject);
+        Drop(keys[2], pot.gameObject);
         Assert.True(pot.bigFire[0].activeSelf);
         Assert.Equal("Well done!", level.TextPanel.GetComponent<Text>().text);
         string elapsed = pot.time.text;
         UnityHost.RunSeconds(3f);
         Assert.True(level.EndScreen.activeSelf);
         Assert.Equal(elapsed, pot.time.text);
-        Assert.InRange(int.Parse(EndScreenController.Instance.scores.text), 2, 3);
+        Assert.InRange(int.Parse(EndScreenController.Instance.scores.text), 4, 5);
+
+        // A key taken out of the pot and let go goes back to its tray slot.
+        keys[2].GetComponent<TransformKeys>().OnMouseDown();
+        keys[2].GetComponent<TransformKeys>().OnMouseUp();
+        UnityHost.RunSeconds(1.5f);
+        Assert.Same(repo.repoSlots[2].transform, keys[2].transform.parent);
+        TestGame.NoExceptions();
     }
 }
 

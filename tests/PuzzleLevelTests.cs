@@ -41,6 +41,8 @@ public class PuzzleLevelTests
         var level = Start(0f, 270f, 180f);
         level.ItemObjects.AddRange(GameLogicPuzzle.Instance.allActiveItems);
         Assert.Equal(new[] { 1, 0, 0 }, GameLogicPuzzle.Instance.puzzlesRot);
+        // An empty entry in the list of pieces is passed over.
+        GameLogicPuzzle.Instance.allActiveItems.Add(null);
 
         Tap(level, "2");
         Assert.Equal(0f, level.Item("2").transform.eulerAngles.z);
