@@ -25,7 +25,7 @@ public static class GameStart
     {
         var app = new GameObject("AppController");
         var gui = app.AddComponent<GUIParameters>();
-        gui.GuiNativeSize = new Vector2(2048, 1536);
+        gui.GuiNativeSize = new Vector2(2048, 286);
         app.AddComponent<TAGsManager>();
         app.AddComponent<NortevikPurchasing>();
         var audio = app.AddComponent<AudioManager>();

@@ -30,6 +30,11 @@ public class GUIHelper
 
     public static void ResizeComponentOpposite(GameObject component, Vector2 NativeComponentsCoords, Vector2 GuiNativeSize, GUIParameters GUIParams)
     {
+        if (null == component)
+        {
+            return;
+        }
+
         Image componentImage = component.GetComponent<Image>();
         RectTransform transform = component.GetComponent<RectTransform>();
         transform.sizeDelta = new Vector2(GUIParams.ASPECT * componentImage.mainTexture.width, GUIParams.ASPECT * componentImage.mainTexture.height);

@@ -75,6 +75,14 @@ public class GUIPanelResizer : MonoBehaviour {
 
         _GUIParams = AppController.Instance.GUIParams;
 
+        // The panel, the task area, the repository, the text panel and the buttons are laid out
+        // for these metrics before the text panel measures itself.
+        ResizeMainPanel();
+        CalculateTextAreaParams();
+        InitRepository();
+        ResizeTextPanel();
+        ResizeButtons();
+
         //робимо теxт в scope меншим
         if(null != ScopeButton)
         {

@@ -44,15 +44,35 @@ public class Level
 
         l.GuiCanvas = TestGame.Canvas("GuiCanvas");
         l.GuiCanvas.GetComponent<Canvas>().sortingOrder = 1;
-        var guiPanel = TestGame.UI("GuiPanel", l.GuiCanvas, new Vector2(0, -310), new Vector2(1024, 143), typeof(Image));
-        l.Scope = TestGame.Label(TestGame.UI("Scope", guiPanel, new Vector2(400, 0), new Vector2(60, 60), typeof(Image), typeof(Button)));
-        l.HintButton = TestGame.UI("Hint", guiPanel, new Vector2(-450, 0), new Vector2(60, 60), typeof(Image), typeof(Button));
-        var timer = TestGame.Label(l.HintButton, "timer");
-        l.TextPanel = TestGame.UI("TextPanel", guiPanel, new Vector2(0, -40), new Vector2(700, 100), typeof(Text), typeof(TextPanelWorker));
+        // The GUI panel along the bottom, laid out by GUIPanelResizer from its art (native size
+        // 2048 x 286, half of it on a 1024 x 768 screen): the ends, the task area, the buttons.
+        var guiPanel = TestGame.UI("GuiPanel", l.GuiCanvas, typeof(Image));
+        var guiRect = (RectTransform)guiPanel.transform;
+        guiRect.anchorMin = Vector2.zero; guiRect.anchorMax = new Vector2(1, 0); guiRect.pivot = Vector2.zero; guiRect.sizeDelta = new Vector2(0, 143);
         var resizer = guiPanel.AddComponent<GUIPanelResizer>();
+        resizer.LeftPart = Art(guiPanel, "LeftPart", 200, 286);
+        resizer.CentralPart = Art(guiPanel, "CentralPart", 100, 286);
+        resizer.RightPart = Art(guiPanel, "RightPart", 200, 286);
+        var right = (RectTransform)resizer.RightPart.transform;
+        right.anchorMin = right.anchorMax = right.pivot = new Vector2(1, 0);
+        // The repository is shown in inventory levels only (Tray).
+        resizer.RepositoryPanel = Art(guiPanel, "RepositoryPanel", 0, 200);
+        ((RectTransform)resizer.RepositoryPanel.transform).sizeDelta = Vector2.zero;
+        resizer.RepositoryPanel.SetActive(false);
+        l.Scope = TestGame.Label(Art(guiPanel, "Scope", 120, 120, typeof(Button)));
+        l.HintButton = Art(guiPanel, "Hint", 120, 120, typeof(Button));
+        resizer.MenuButton = Art(guiPanel, "MenuButton", 120, 120, typeof(Button));
+        var timer = TestGame.Label(l.HintButton, "timer");
+        l.TextPanel = TestGame.UI("TextPanel", guiPanel, typeof(Text), typeof(TextPanelWorker));
+        ((RectTransform)l.TextPanel.transform).pivot = Vector2.zero;
         resizer.ScopeButton = l.Scope.transform.parent.gameObject;
         resizer.HintButton = l.HintButton;
         resizer.TextPanel = l.TextPanel;
+        resizer.NativeCoordsTaskPanel = new Vector2(420, 36);
+        resizer.NativeSizeTaskPanel = new Vector2(1300, 200);
+        resizer.NativeCoordsScope = new Vector2(1760, 80);
+        resizer.NativeCoordsMenuButton = new Vector2(1900, 80);
+        resizer.NativeCoordsHintButton = new Vector2(280, 80);
         l.Panel.TextPrefab = TaskEntryPrefab();
 
         var holder = TestGame.UI("holder", l.GuiCanvas, new Vector2(400, 330), new Vector2(200, 60));
@@ -103,11 +123,12 @@ public class Level
         return l;
     }
 
-    /// <summary>The inventory tray under the GUI canvas: a slot, an item with TransNeedEl and a lock each.</summary>
+    /// <summary>The GUI panel's repository as the inventory tray: a slot, an item with TransNeedEl and a lock each.</summary>
     public RepositoryCatcher Tray(int count)
     {
-        var tray = TestGame.UI("RepositoryPanel", GuiCanvas, new Vector2(-500, -370), new Vector2(120 * count, 100), typeof(Image));
-        ((RectTransform)tray.transform).pivot = Vector2.zero;
+        var tray = Buttons.GetComponent<GUIPanelResizer>().RepositoryPanel;
+        tray.SetActive(true);
+        ((RectTransform)tray.transform).sizeDelta = new Vector2(120 * count, 100);
         var repo = tray.AddComponent<RepositoryCatcher>();
         for (int i = 0; i < count; i++)
         {
@@ -151,6 +172,16 @@ public class Level
         t.ButtonObject = Stretch(TestGame.UI("Button", p, typeof(Image), typeof(Button)));
         t.ButtonObject.GetComponent<Button>().onClick.AddListener(t.TaskTextPressed);
         return p;
+    }
+
+    /// <summary>A part of the GUI panel's art: an image whose sprite has the part's native size.</summary>
+    static GameObject Art(GameObject panel, string name, int width, int height, params Type[] more)
+    {
+        var g = TestGame.UI(name, panel, new[] { typeof(Image) }.Concat(more).ToArray());
+        var rt = (RectTransform)g.transform;
+        rt.anchorMin = rt.anchorMax = rt.pivot = Vector2.zero;
+        g.GetComponent<Image>().sprite = TestGame.Sprite(name, Math.Max(width, 1), height);
+        return g;
     }
 
     public static GameObject Stretch(GameObject g)

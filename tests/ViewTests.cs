@@ -34,6 +34,11 @@ public class ViewTests
         RectTransform art = null;
         Start(l => art = Art(l, new Vector2(2048, 1024)));
         Assert.Equal(new Vector2(1536, 768), art.sizeDelta);
+        // The GUI panel is laid out from its art: the task area between the hint and the scope.
+        var task = (RectTransform)level.TextPanel.transform;
+        Assert.Equal(new Vector2(650, 100), task.sizeDelta);
+        Assert.Equal(new Vector3(210, 25, 0), task.position);
+        Assert.Equal(new Vector3(140, 43, 0), level.HintButton.transform.position);
         UnityHost.SetScreen(2048, 768, 96f);
         UnityHost.Step();
         Assert.Equal(new Vector2(2048, 1024), art.sizeDelta);
