@@ -52,12 +52,12 @@ public class GameLogicPuzzle : MonoBehaviour
         sec += Time.deltaTime;
         if (sec >= 60)
         {
-            sec = 0;
+            sec -= 60;
             min++;
         }
         if (time != null)
         {
-            time.text = min.ToString("00") + ":" + sec.ToString("00");
+            time.text = min.ToString("00") + ":" + Mathf.FloorToInt(sec).ToString("00");
         }
     }
 
