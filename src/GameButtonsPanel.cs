@@ -576,6 +576,8 @@ public class GameButtonsPanel : MonoBehaviour
             yield return null;
         }
         scrollPanel.anchoredPosition = endPosition;
+        // The scroll view reports the last step later in this frame, while moving still holds.
+        yield return null;
 
         if (GameLogicDifference.Instance)
             GameLogicDifference.Instance.moving = false;
@@ -600,6 +602,8 @@ public class GameButtonsPanel : MonoBehaviour
             yield return null;
         }
         scroll.normalizedPosition = endPosition;
+        // The scroll view reports the last step later in this frame, while moving still holds.
+        yield return null;
 
         if (GameLogicDifference.Instance)
             GameLogicDifference.Instance.moving = false;

@@ -14,7 +14,7 @@ public class PlaceIngridientsController : MonoBehaviour
     public static PlaceIngridientsController Instance;
     public int itemsCount;
 
-    private int itemsAtPlace;
+    internal int itemsAtPlace;
 
     public GameObject keyAtThePlace;
     public GameObject endScreen;

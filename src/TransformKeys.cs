@@ -123,8 +123,9 @@ public class TransformKeys : MonoBehaviour
     }
 
     /// <summary>
-    /// Releases the current slot when it holds a PlaceIngridientsController. Slots handled through
-    /// PlaceKeysController are cleared by OnMouseUp instead.
+    /// Releases the current slot when it holds a PlaceIngridientsController, and takes the
+    /// ingredient out of its count. Slots handled through PlaceKeysController are cleared by
+    /// OnMouseUp instead.
     /// </summary>
     public void BackToStart()
     {
@@ -134,6 +135,7 @@ public class TransformKeys : MonoBehaviour
             if (placeController != null)
             {
                 placeController.keyAtThePlace = null;
+                placeController.itemsAtPlace--;
             }
             myCurrentPlace = null;
         }

@@ -61,6 +61,8 @@ public class DifferenceLevelTests
             logic.oval = UnityHost.Prefab("Oval", typeof(RectTransform), typeof(Image));
             var scroller = level.GameController.AddComponent<ScrollToFinger>();
             scroller.levelLeft = d.LeftView; scroller.levelRight = d.RightView;
+            d.LeftView.onValueChanged.AddListener(_ => scroller.ScrollFingerLeft());
+            d.RightView.onValueChanged.AddListener(_ => scroller.ScrollFingerRight());
         });
         return d;
     }
@@ -135,13 +137,18 @@ public class DifferenceLevelTests
     }
 
     [Fact]
-    public void TheDifferenceHintCirclesBothSides()
+    public void TheDifferenceHintCirclesBothSidesAndScrollsBothViewsToIt()
     {
         var d = Start();
+        // The view scrolls to the hinted difference's anchors.
+        foreach (var el in d.RightElements)
+            el.GetComponent<RectTransform>().anchorMin = el.GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, 0.65f);
         GameButtonsPanel.Instance.Hits(TestGame.Label(d.EndScreen));
         Assert.Equal(1, d.Left.GetComponentsInChildren<Image>().Count(i => i.name == "Oval(Clone)"));
         Assert.Equal(1, d.Right.GetComponentsInChildren<Image>().Count(i => i.name == "Oval(Clone)"));
         UnityHost.RunSeconds(3.5f);
+        Assert.Equal(new Vector2(0.5f, 0.65f), d.LeftView.normalizedPosition);
+        Assert.Equal(d.LeftView.normalizedPosition, d.RightView.normalizedPosition);
         Assert.Equal(0, d.Left.GetComponentsInChildren<Image>().Count(i => i.name == "Oval(Clone)"));
         Assert.Equal(1, GameButtonsPanel.Instance.countHint);
     }

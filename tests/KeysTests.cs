@@ -123,6 +123,12 @@ public class KeysTests
 
         Drop(keys[0], pot.gameObject);
         Assert.True(pot.smallFire[1].activeSelf);
+        // Taken out and put back, an ingredient counts once: it lights the first fires again.
+        keys[0].GetComponent<TransformKeys>().OnMouseDown();
+        keys[0].GetComponent<TransformKeys>().OnMouseUp();
+        UnityHost.RunSeconds(1.5f);
+        Drop(keys[0], pot.gameObject);
+        Assert.True(pot.smallFire[1].activeSelf);
         // A second ingredient within two seconds lights its own fires; each pair goes out in turn.
         Drop(keys[1], pot.gameObject, 1f);
         Assert.False(pot.smallFire[1].activeSelf);
@@ -138,7 +144,7 @@ public class KeysTests
         UnityHost.RunSeconds(3f);
         Assert.True(level.EndScreen.activeSelf);
         Assert.Equal(elapsed, pot.time.text);
-        Assert.InRange(int.Parse(EndScreenController.Instance.scores.text), 4, 5);
+        Assert.InRange(int.Parse(EndScreenController.Instance.scores.text), 7, 8);
 
         // A key taken out of the pot and let go goes back to its tray slot.
         keys[2].GetComponent<TransformKeys>().OnMouseDown();

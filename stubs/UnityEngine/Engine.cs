@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop (headless): object registry, message calls in Unity's order
-// (Awake, OnEnable, Start, Update, OnDisable, OnDestroy), coroutines, Invoke, delayed Destroy,
+// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, delayed Destroy,
 // scene loading, and Instantiate's deep copy. Driven by UnityHost, the editor's and player's part.
 using System;
 using System.Collections;
@@ -236,6 +236,8 @@ namespace UnityEngine
             }
             RunCoroutines(false);
             FrameTick?.Invoke();
+            foreach (var mb in live)
+                if (!mb.destroyed && mb.enabledCalled && mb.started) Send(mb, "LateUpdate");
             RunCoroutines(true);
 
             foreach (var d in destroys.Where(d => d.frame >= 0 ? d.frame <= Time.frameCount : d.at <= Time.time).ToList())

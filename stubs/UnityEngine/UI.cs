@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent
@@ -26,6 +27,13 @@ namespace UnityEngine.Events
                     ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), copy, l.Method) : l);
             return e;
         }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+        public void Invoke(T0 arg0) { foreach (var l in listeners.ToList()) Engine.Call(() => { l(arg0); return null; }); }
     }
 }
 
@@ -139,8 +147,17 @@ namespace UnityEngine.UI
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public bool inertia { get; set; } = true;
         public float decelerationRate { get; set; } = 0.135f;
-        Vector2 _normalizedPosition;
+        public class ScrollRectEvent : UnityEngine.Events.UnityEvent<Vector2> { }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        Vector2 _normalizedPosition, reportedPosition;
         public Vector2 normalizedPosition { get { return _normalizedPosition; } set { _normalizedPosition = value; } }
+        /// <summary>As in Unity, a change of position is reported once a frame, after the coroutines.</summary>
+        void LateUpdate()
+        {
+            if (reportedPosition == _normalizedPosition) return;
+            reportedPosition = _normalizedPosition;
+            onValueChanged.Invoke(_normalizedPosition);
+        }
         public void OnBeginDrag(PointerEventData eventData) { }
         public void OnEndDrag(PointerEventData eventData) { }
     }
