@@ -76,8 +76,7 @@ public class DifferenceTimer : MonoBehaviour{
 
 							AppController.Instance.AudioManager.PlayPenalty();
 
-							int scoreValue = AppController.Instance.ScoreValue;
-							AppController.Instance.ScoreValue = scoreValue - 2000;
+							AppController.Instance.ScoreValue -= 2000;
 							score.text = "Score: " + AppController.Instance.ScoreValue.ToString ();
 							multi.text = string.Empty;
 							black.SetActive (true);

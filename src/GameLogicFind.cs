@@ -214,15 +214,15 @@ public class GameLogicFind : MonoBehaviour
             do
             {
                 string itemName = selectedItems[index].gameObject.name;
-                string trItemName = TranslateWord(selectedItems[index].gameObject.name);
+                string translatedItemName = TranslateWord(selectedItems[index].gameObject.name);
                 // A count above 1 means the word covers several same-named objects, and all of
                 // them are activated together.
-                int countCount = GetSelectedItemCount(itemName);
-                addWordResult = textPanelWorker.TryAddWord(itemName, trItemName, countCount);
+                int itemCount = GetSelectedItemCount(itemName);
+                addWordResult = textPanelWorker.TryAddWord(itemName, translatedItemName, itemCount);
                 
                 if (addWordResult == TextPanelWorker.AddWordResult.WasAdded)
                 {
-                    if(countCount == 1) {
+                    if(itemCount == 1) {
                         selectedItems[index].gameObject.GetComponent<Button>().interactable = true;
                         selectedItems[index].gameObject.GetComponent<CanvasGroup>().blocksRaycasts = true;
                         selectedItems[index].gameObject.GetComponent<CanvasGroup>().ignoreParentGroups = false;
@@ -460,16 +460,16 @@ public class GameLogicFind : MonoBehaviour
             #region Process items that are not enought
 
             //Объединяем два списка, сначала manyElements потом onlyOneElements
-            List<GameObject> merge2list = new List<GameObject>();
-            merge2list.AddRange(manyElements);
-            merge2list.AddRange(onlyOneElements);
+            List<GameObject> mergedList = new List<GameObject>();
+            mergedList.AddRange(manyElements);
+            mergedList.AddRange(onlyOneElements);
 
             List<List<GameObject>> duplicateCountItems = new List<List<GameObject>>();
             List<GameObject> singleCountItems = new List<GameObject>();
 
             // Only the first maxItems of the merged list (or all of a shorter one) are examined,
             // with manyElements first and onlyOneElements after.
-            List<GameObject> itemsToLookAtList = merge2list.GetRange(0, Mathf.Min(maxItems, merge2list.Count));
+            List<GameObject> itemsToLookAtList = mergedList.GetRange(0, Mathf.Min(maxItems, mergedList.Count));
 
             //Process all other items
             while (itemsToLookAtList.Count > 0)
@@ -479,7 +479,7 @@ public class GameLogicFind : MonoBehaviour
                 String currentItemName = currentItem.name;
                 // Same-named objects are searched in the whole merged list, so a group can pull in
                 // objects beyond the examined window.
-                List<GameObject> sameNameItemList = ItemsHelper.GetElementsWithName(merge2list, currentItemName);
+                List<GameObject> sameNameItemList = ItemsHelper.GetElementsWithName(mergedList, currentItemName);
 
                 if (sameNameItemList.Count == 1)
                 {

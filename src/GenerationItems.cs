@@ -40,7 +40,7 @@ public class GenerationItems : MonoBehaviour {
     /// Reads Assets/Art/Levels/&lt;nameXML&gt;.xml; does nothing when that file is missing.
     /// </summary>
     [ContextMenu("Generate")]
-    public void GenItms()
+    public void GenerateItems()
     {
         //Используем для загрузки конкретного файла
         savesPath = Application.dataPath;

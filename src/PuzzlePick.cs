@@ -16,9 +16,9 @@ public class PuzzlePick : MonoBehaviour {
     public void PuzzlePush()
     {
         var rect = GameObject.Find("Items").GetComponent<RectTransform>();
-        var mousePointerOffset = Input.mousePosition;
+        var mousePosition = Input.mousePosition;
         Vector2 localCursor;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle (rect, mousePointerOffset, null, out localCursor);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle (rect, mousePosition, null, out localCursor);
         
         Vector2 mouseRectCenterBased = new Vector2(localCursor.x + rect.pivot.x*rect.rect.width, localCursor.y + rect.pivot.y*rect.rect.height);
 
@@ -44,7 +44,7 @@ public class PuzzlePick : MonoBehaviour {
             {
                 RectTransform rectangle = puzzle.GetComponent<RectTransform>();
                 
-                Vector2 positionCenterBased = new Vector2(((Transform)rectangle).localPosition.x + rect.pivot.x * rect.rect.width, ((Transform)rectangle).localPosition.y + rect.pivot.y * rect.rect.height);
+                Vector2 positionCenterBased = new Vector2(rectangle.localPosition.x + rect.pivot.x * rect.rect.width, rectangle.localPosition.y + rect.pivot.y * rect.rect.height);
                 
                 var distance = Vector2.Distance(positionCenterBased, mouseRectCenterBased);
                 if (distance < minDistance)

@@ -124,7 +124,7 @@ public class RepositoryCatcher : MonoBehaviour
 
     public void SetScoreAndEndGame()
     {
-        (lannebex.domain.AppController.Instance).ScoreValue = min*60+(int)sec;
+        lannebex.domain.AppController.Instance.ScoreValue = min*60+(int)sec;
         GameObject.Find("GameController").GetComponent<EndGame>().DialogTrue();
     }
 

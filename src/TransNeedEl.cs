@@ -405,9 +405,9 @@ public class TransNeedEl : MonoBehaviour{
         // the zoom and pan just short of their targets.
         while (elapsedTime < time)
         {
-            Vector2 newVolume = Vector2.Lerp(scroll.normalizedPosition, newNormalizedPosition, (elapsedTime / time));
+            Vector2 newPosition = Vector2.Lerp(scroll.normalizedPosition, newNormalizedPosition, (elapsedTime / time));
             canvas.GetComponent<CanvasScaler>().scaleFactor = Mathf.Lerp(originalScale, targetScale, (elapsedTime / time));
-            scroll.normalizedPosition = newVolume;
+            scroll.normalizedPosition = newPosition;
             elapsedTime += Time.deltaTime;
             yield return null;
         }

@@ -295,7 +295,7 @@ public class ViewTests
             generator.tmp = UnityHost.Prefab("Item", typeof(RectTransform), typeof(Image));
             generator.nameXML = "LevelRoom";
         });
-        generator.GenItms();
+        generator.GenerateItems();
         Assert.Equal(new[] { "cup", "lamp" }, generator.items.Select(i => i.name));
         var cup = (RectTransform)generator.items[0].transform;
         Assert.Same(level.Items.transform, cup.parent);
@@ -305,7 +305,7 @@ public class ViewTests
         Assert.Equal(new Vector2(40, 30), cup.sizeDelta);
 
         generator.nameXML = "NoSuchLevel";
-        generator.GenItms();
+        generator.GenerateItems();
         Assert.Equal(2, generator.items.Count);
     }
 

@@ -161,8 +161,8 @@ public class PickItem: MonoBehaviour
                                 // LockTemple expects a scene object named after the sprite with
                                 // "_green" added. Making it opaque marks the pair as solved, and
                                 // the pair's own images are then hidden.
-                                GameObject.Find(GameLogicFindPair.Instance.oldItem.GetComponent<Image>().sprite.name + "_green").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);;
-                                GameObject.Find(GameLogicFindPair.Instance.newItem.GetComponent<Image>().sprite.name + "_green").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);;
+                                GameObject.Find(GameLogicFindPair.Instance.oldItem.GetComponent<Image>().sprite.name + "_green").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
+                                GameObject.Find(GameLogicFindPair.Instance.newItem.GetComponent<Image>().sprite.name + "_green").GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
                                 GameLogicFindPair.Instance.oldItem.GetComponent<Image>().enabled = false;
                                 GameLogicFindPair.Instance.newItem.GetComponent<Image>().enabled = false;
                             }
@@ -750,9 +750,9 @@ public class PickItem: MonoBehaviour
         float time = 2.0f;
         while (elapsedTime < time)
         {
-            Vector2 newVolume = Vector2.Lerp(scroll.normalizedPosition, newNormalizedPosition, (elapsedTime / time));
+            Vector2 newPosition = Vector2.Lerp(scroll.normalizedPosition, newNormalizedPosition, (elapsedTime / time));
             canvas.GetComponent<CanvasScaler>().scaleFactor = Mathf.Lerp(originalScale, targetScale, elapsedTime / time);
-            scroll.normalizedPosition = newVolume;
+            scroll.normalizedPosition = newPosition;
             elapsedTime += Time.deltaTime;
             yield return null;
         }
