@@ -44,7 +44,7 @@ public class GameLogicDifference : MonoBehaviour {
 	void Awake () {
 		Instance = this;
 
-		initCacher ();
+		initCatcher ();
 	}
 
 	void Start () {
@@ -81,7 +81,7 @@ public class GameLogicDifference : MonoBehaviour {
 		playedItemsNames = ItemsHelper.GetElementsImageNames (selectedElementsRight);
 	}
 
-	private void initCacher () {
+	private void initCatcher () {
 		GameObject[] items = GameObject.FindGameObjectsWithTag ("Items");
 		foreach (GameObject item in items) {
 			if (item != null) {
@@ -92,17 +92,16 @@ public class GameLogicDifference : MonoBehaviour {
 				if (_background != null) {
 					if (_background.GetComponent<Button> () == null) {
 						Button hoverBtn = _background.AddComponent<Button> ();
-						BackCatcher cacher = _background.AddComponent<BackCatcher> ();
+						BackCatcher catcher = _background.AddComponent<BackCatcher> ();
 						hoverBtn.transition = Selectable.Transition.None;
 						hoverBtn.onClick.AddListener (() => {
-							cacher.OnBackgroundTap ();
+							catcher.OnBackgroundTap ();
 						});
 					}
 				}
 				// A tap on a selected element finds that difference.
-				GameObject element = item;
 				item.GetComponent<Button> ().onClick.AddListener (() => {
-					FoundDifference (element);
+					FoundDifference (item);
 				});
 			}
 		}

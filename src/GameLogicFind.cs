@@ -86,10 +86,10 @@ public class GameLogicFind : MonoBehaviour
         if(initOnStart)
             InitGameLogicFind();
             
-        initCacher();
+        initCatcher();
     }
 
-    private void initCacher(){
+    private void initCatcher(){
         GameObject items = GameObject.Find("Items");
         if(items != null){
             // The parent of "Items" acts as the background tap catcher.
@@ -100,10 +100,10 @@ public class GameLogicFind : MonoBehaviour
                 // BackCatcher.
                 if(TouchCatcher.GetComponent<Button>() == null){
                     Button button = TouchCatcher.AddComponent<Button>();
-                    BackCatcher cacher = TouchCatcher.AddComponent<BackCatcher>();
+                    BackCatcher catcher = TouchCatcher.AddComponent<BackCatcher>();
                     button.transition = Selectable.Transition.None;
 
-                    button.onClick.AddListener(() => cacher.OnBackgroundTap());
+                    button.onClick.AddListener(() => catcher.OnBackgroundTap());
                 }
             }
         }

@@ -62,7 +62,7 @@ public class TransNeedEl : MonoBehaviour{
     void Check()
     {
       
-            Vector3 action = new Vector3();
+            Vector3 itemPosition = new Vector3();
             Vector2 itemSize = gameObject.GetComponent<RectTransform>().sizeDelta;
 
             if (Input.mousePresent)
@@ -70,15 +70,15 @@ public class TransNeedEl : MonoBehaviour{
                 // The item's corner is offset by half its size, so the pointer sits at the item's
                 // centre. With a 100x60 item and the mouse at (500,300), the corner goes to
                 // (450,330).
-                action = new Vector3(Input.mousePosition.x - itemSize.x / 2, Input.mousePosition.y + itemSize.y / 2, Input.mousePosition.z);
-                this.gameObject.GetComponent<RectTransform>().position = action;  
+                itemPosition = new Vector3(Input.mousePosition.x - itemSize.x / 2, Input.mousePosition.y + itemSize.y / 2, Input.mousePosition.z);
+                this.gameObject.GetComponent<RectTransform>().position = itemPosition;  
             }
             else
             {
                 if (Input.touchCount > 0)
                 {
-                    action = new Vector3(Input.GetTouch(0).position.x - itemSize.x / 2, Input.GetTouch(0).position.y + itemSize.y / 2, 0);
-                    this.gameObject.GetComponent<RectTransform>().position = action;
+                    itemPosition = new Vector3(Input.GetTouch(0).position.x - itemSize.x / 2, Input.GetTouch(0).position.y + itemSize.y / 2, 0);
+                    this.gameObject.GetComponent<RectTransform>().position = itemPosition;
                 }
                 else
                 {
