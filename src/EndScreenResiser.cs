@@ -26,9 +26,7 @@ public class EndScreenResiser : MonoBehaviour
 
 	void ResizeDialog()
 	{
-		Text sm = ScoreMessage.GetComponent<Text> ();
-		string strSM = LanguageController.Instance.GetString("replay_prompt_msg");
-		sm.text = strSM;
+		ScoreMessage.GetComponent<Text> ().text = LanguageController.Instance.GetString("replay_prompt_msg");
 		// Text is assigned before hiding so it is ready whenever the message is shown later.
 		ScoreMessage.SetActive (false);
 	}

@@ -10,7 +10,7 @@ public class GUIHelper
     public static float GetImageAspectRatio(Image image)
     {
         // The ratio uses the texture's pixel size, not the RectTransform's.
-        return (float)image.mainTexture.width / (float)image.mainTexture.height;
+        return (float)image.mainTexture.width / image.mainTexture.height;
     }
     
     public static void ResizeComponent(GameObject component, Vector2 NativeComponentsCoords, Vector2 GuiNativeSize, GUIParameters GUIParams)
@@ -113,10 +113,10 @@ public class GUIHelper
         bool res = false;
         if (eventSystem.IsPointerOverGameObject())
         {
-            List<GameObject> hovored = ExtendedStandaloneInputModule.GetPointerEventData(-1).hovered;
-            for (int i = 0; i < hovored.Count; i++)
+            List<GameObject> hovered = ExtendedStandaloneInputModule.GetPointerEventData(-1).hovered;
+            for (int i = 0; i < hovered.Count; i++)
             {
-                GameObject tmp_go = hovored[i];
+                GameObject tmp_go = hovered[i];
                 // When several game logics exist, the last non-null one decides the result.
                 if (GameLogicFind.Instance != null)
                 {

@@ -118,28 +118,28 @@ public class GUIPanelResizer : MonoBehaviour {
 
     private void ResizeMainPanel()
     {
-        RectTransform MainPanelRectTransfrom = gameObject.GetComponent<RectTransform>();
-        MainPanelRectTransfrom.sizeDelta = new Vector2(MainPanelRectTransfrom.sizeDelta.x,_GUIParams.MainPanelHeight);
+        RectTransform MainPanelRectTransform = gameObject.GetComponent<RectTransform>();
+        MainPanelRectTransform.sizeDelta = new Vector2(MainPanelRectTransform.sizeDelta.x,_GUIParams.MainPanelHeight);
 
 
         Image LeftPartImage = LeftPart.GetComponent<Image>();
         RectTransform LeftPartRectTransform = LeftPart.GetComponent<RectTransform>();
-        float aLP = GUIHelper.GetImageAspectRatio(LeftPartImage);
-        LeftPartRectTransform.sizeDelta = new Vector2(aLP*_GUIParams.MainPanelHeight,_GUIParams.MainPanelHeight);
+        float leftPartAspect = GUIHelper.GetImageAspectRatio(LeftPartImage);
+        LeftPartRectTransform.sizeDelta = new Vector2(leftPartAspect*_GUIParams.MainPanelHeight,_GUIParams.MainPanelHeight);
 
         Image RightPartImage = RightPart.GetComponent<Image>();
         RectTransform RightPartRectTransform = RightPart.GetComponent<RectTransform>();
-        float aRP = GUIHelper.GetImageAspectRatio(RightPartImage);
-        RightPartRectTransform.sizeDelta = new Vector2(aRP * _GUIParams.MainPanelHeight, _GUIParams.MainPanelHeight);
+        float rightPartAspect = GUIHelper.GetImageAspectRatio(RightPartImage);
+        RightPartRectTransform.sizeDelta = new Vector2(rightPartAspect * _GUIParams.MainPanelHeight, _GUIParams.MainPanelHeight);
 
         Image CentralPartImage = CentralPart.GetComponent<Image>();
         RectTransform CentralPartRectTransform = CentralPart.GetComponent<RectTransform>();
         // The central part fills the width left between the left and right parts, e.g. screen 1920
         // with parts 300 and 200 gives 1420.
-        float CPx = _GUIParams.ScreenWidth - (LeftPartRectTransform.sizeDelta.x + RightPartRectTransform.sizeDelta.x);
+        float centralPartWidth = _GUIParams.ScreenWidth - (LeftPartRectTransform.sizeDelta.x + RightPartRectTransform.sizeDelta.x);
         // Height is the texture height scaled by ASPECT, unlike the end parts, which use
         // MainPanelHeight.
-        CentralPartRectTransform.sizeDelta = new Vector2(CPx, _GUIParams.ASPECT * CentralPartImage.mainTexture.height);
+        CentralPartRectTransform.sizeDelta = new Vector2(centralPartWidth, _GUIParams.ASPECT * CentralPartImage.mainTexture.height);
         CentralPartRectTransform.position = new Vector3(LeftPartRectTransform.sizeDelta.x,CentralPartRectTransform.position.y,CentralPartRectTransform.position.z);
     }
 
@@ -157,11 +157,11 @@ public class GUIPanelResizer : MonoBehaviour {
 
      private void InitRepository()
      {
-        RectTransform RepositoryPanelRectTransfrom = RepositoryPanel.GetComponent<RectTransform>();
+        RectTransform RepositoryPanelRectTransform = RepositoryPanel.GetComponent<RectTransform>();
 
-        RepositoryPanelRectTransfrom.position = new Vector3(TaskPanelPosition.x, TaskPanelPosition.y, RepositoryPanelRectTransfrom.position.z);
+        RepositoryPanelRectTransform.position = new Vector3(TaskPanelPosition.x, TaskPanelPosition.y, RepositoryPanelRectTransform.position.z);
 
-        RepositoryPanelRectTransfrom.sizeDelta = new Vector2(RepositoryPanelRectTransfrom.sizeDelta.x,TaskPanelSize.y);
+        RepositoryPanelRectTransform.sizeDelta = new Vector2(RepositoryPanelRectTransform.sizeDelta.x,TaskPanelSize.y);
         float count = 0;
 
         bool isNotLoadLevel = false;
@@ -193,12 +193,12 @@ public class GUIPanelResizer : MonoBehaviour {
 
      private void ResizeTextPanel()
      {
-        RectTransform TextPanelRectTransfrom = TextPanel.GetComponent<RectTransform>();
-        RectTransform RepositoryPanelRectTransfrom = RepositoryPanel.GetComponent<RectTransform>();
+        RectTransform TextPanelRectTransform = TextPanel.GetComponent<RectTransform>();
+        RectTransform RepositoryPanelRectTransform = RepositoryPanel.GetComponent<RectTransform>();
         // The text panel starts right after the repository panel and takes the rest of the task
         // panel width.
-        TextPanelRectTransfrom.position = new Vector3(TaskPanelPosition.x + RepositoryPanelRectTransfrom.sizeDelta.x,TaskPanelPosition.y,RepositoryPanelRectTransfrom.position.z);
-        TextPanelRectTransfrom.sizeDelta = new Vector2(TaskPanelSize.x - RepositoryPanelRectTransfrom.sizeDelta.x,TaskPanelSize.y);
+        TextPanelRectTransform.position = new Vector3(TaskPanelPosition.x + RepositoryPanelRectTransform.sizeDelta.x,TaskPanelPosition.y,RepositoryPanelRectTransform.position.z);
+        TextPanelRectTransform.sizeDelta = new Vector2(TaskPanelSize.x - RepositoryPanelRectTransform.sizeDelta.x,TaskPanelSize.y);
     }
 
      private void ResizeButtons()

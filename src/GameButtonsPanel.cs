@@ -570,8 +570,8 @@ public class GameButtonsPanel : MonoBehaviour
         // The loop stops before t reaches 1, so the panel is set to endPosition after it.
         while (elapsedTime < time)
         {
-            var newVolume = Vector2.Lerp(startPosition, endPosition, (elapsedTime / time));
-            scrollPanel.anchoredPosition = newVolume;
+            var newPosition = Vector2.Lerp(startPosition, endPosition, (elapsedTime / time));
+            scrollPanel.anchoredPosition = newPosition;
             elapsedTime += Time.deltaTime;
             yield return null;
         }
@@ -596,8 +596,8 @@ public class GameButtonsPanel : MonoBehaviour
 
         while (elapsedTime < time)
         {
-            var newVolume = Vector2.Lerp(startPosition, endPosition, (elapsedTime / time));
-            scroll.normalizedPosition = newVolume;
+            var newPosition = Vector2.Lerp(startPosition, endPosition, (elapsedTime / time));
+            scroll.normalizedPosition = newPosition;
             elapsedTime += Time.deltaTime;
             yield return null;
         }

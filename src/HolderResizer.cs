@@ -56,10 +56,10 @@ public class HolderResizer : MonoBehaviour
 
         // Scale factor, e.g. screen height 1536 over a design height of 768 gives 2, so the 200x40
         // base becomes 400x80.
-        float k = Screen.height / AppController.Instance.GUIParams.TABLET_DESIGNED_HEIGHT;
+        float scale = Screen.height / AppController.Instance.GUIParams.TABLET_DESIGNED_HEIGHT;
         RectTransform MyRectTransform = gameObject.GetComponent<RectTransform>();
 
-        RealSize = k * BaseSize;
+        RealSize = scale * BaseSize;
         MyRectTransform.sizeDelta = RealSize;
 
         Vector2 Position = new Vector2(Screen.width * 0.99f - RealSize.x, Screen.height * 0.99f - RealSize.y); //0.99 for float accurating
@@ -88,7 +88,7 @@ public class HolderResizer : MonoBehaviour
 
         // The timer bar fills 95% of the space left of the multiplier and is centred in it.
         float barX = Multi.GetComponent<RectTransform>().localPosition.x * 0.95f;
-        TimerBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barX, MultiBaseHeight * k);
+        TimerBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barX, MultiBaseHeight * scale);
         TimerBar.GetComponent<RectTransform>().localPosition = new Vector2((Multi.GetComponent<RectTransform>().localPosition.x - barX)*0.5f, 0.25f * RealSize.y );
     }
 }

@@ -127,7 +127,7 @@ public class LoadscreenImageAndTextManager : MonoBehaviour
 		// -1 marks a value the keypoint leaves unchanged, for alpha, scale and each position axis.
 		if (currentKeypoint.alpha != -1f)
 		{
-			alphaStep = (currentKeypoint.alpha - currentAlpha) / (float)countSteps;
+			alphaStep = (currentKeypoint.alpha - currentAlpha) / countSteps;
 		}
 		else
 		{
@@ -135,7 +135,7 @@ public class LoadscreenImageAndTextManager : MonoBehaviour
 		}
 		if (currentKeypoint.scale != -1f)
 		{
-			scaleStep = (currentKeypoint.scale - currentScale) / (float)countSteps;
+			scaleStep = (currentKeypoint.scale - currentScale) / countSteps;
 		}
 		else
 		{
@@ -159,7 +159,7 @@ public class LoadscreenImageAndTextManager : MonoBehaviour
 			// The isDeltaDistance flags measure the target from the previous keypoint's position
 			// instead of from startPosition.
 			toPosition = new Vector3((currentKeypoint.isDeltaDistanceX == 1 ? fromPosition.x : startPosition.x) - currentKeypoint.pos.x, (currentKeypoint.isDeltaDistanceY == 1 ? fromPosition.y : startPosition.y) - currentKeypoint.pos.y, 0f);
-			difference = new Vector2((toPosition.x - fromPosition.x)/(float)countSteps, (toPosition.y - fromPosition.y)/(float)countSteps);
+			difference = new Vector2((toPosition.x - fromPosition.x)/countSteps, (toPosition.y - fromPosition.y)/countSteps);
 			// Stored so the next keypoint moves on from this target.
 			fromPosition = toPosition;
 		}
@@ -183,14 +183,14 @@ public class LoadscreenImageAndTextManager : MonoBehaviour
 				{
 					// Values are built from the start value each step, not added up, so rounding
 					// does not drift.
-					float newScale = currentScale + scaleStep * (float)(i + 1);
+					float newScale = currentScale + scaleStep * (i + 1);
 					if (isImage || isImageWithText)
 					{
-						thisImage.color = new Color(1f, 1f, 1f, currentAlpha + alphaStep * (float)(i + 1));
+						thisImage.color = new Color(1f, 1f, 1f, currentAlpha + alphaStep * (i + 1));
 					}
 					if (isText || isImageWithText)
 					{
-						thisText.color = new Color(thisTextcolor.r, thisTextcolor.g, thisTextcolor.b, currentAlpha + alphaStep * (float)(i + 1));
+						thisText.color = new Color(thisTextcolor.r, thisTextcolor.g, thisTextcolor.b, currentAlpha + alphaStep * (i + 1));
 					}
 					thisRect.localScale = new Vector3(newScale, newScale, newScale);
 					if (tryToIncreaseIndex > 0)
