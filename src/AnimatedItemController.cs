@@ -225,8 +225,8 @@ public class AnimatedItemController : MonoBehaviour
 		{
 			bool doDelta = false;
 			int triggerID = 0;
-			int isDeltaDistance = 0;
-			int clickAreaId = 0;
+			int isDeltaDistanceX = 0;
+			int isDeltaDistanceY = 0;
 			float deltaTime = 0;
 			float scale = 0;
 			float rotate = 0;
@@ -313,34 +313,34 @@ public class AnimatedItemController : MonoBehaviour
 			// check delta distance
 			curNode = node.Attributes ["dx"];
 			if (curNode != null) {
-				isDeltaDistance = 1;
+				isDeltaDistanceX = 1;
 				tempDX = float.Parse (curNode.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			curNode = node.Attributes ["dy"];
 			if (curNode != null) {
-				clickAreaId = 1;
+				isDeltaDistanceY = 1;
 				tempDY = float.Parse (curNode.Value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
 			}
-			// if isDeltaDistance != 0 x = delta distance
-			if (isDeltaDistance == 1) {
+			// if isDeltaDistanceX != 0 x = delta distance
+			if (isDeltaDistanceX == 1) {
 				// A dx or dy value overwrites x or y and marks that axis as relative to the
 				// previous position.
 				tempPointX = tempDX;
 			}
-			// if clickAreaId != 0 y = delta distance
-			if (clickAreaId == 1) {
+			// if isDeltaDistanceY != 0 y = delta distance
+			if (isDeltaDistanceY == 1) {
 				tempPointY = tempDY;
 			}
 			// if point exist set it
 			if (tempPointX != -1 || tempPointY != -1) {
 				// An axis that is not given keeps its place: a zero step from the previous position.
 				if (tempPointX == -1) {
-					isDeltaDistance = 1;
+					isDeltaDistanceX = 1;
 					tempPointX = 0;
 				}
 				if (tempPointY == -1) {
-					clickAreaId = 1;
+					isDeltaDistanceY = 1;
 					tempPointY = 0;
 				}
 				endPoint = new Vector3 (tempPointX, tempPointY, 0);
@@ -354,8 +354,8 @@ public class AnimatedItemController : MonoBehaviour
 				scale,
 				alpha,
 				endPoint,
-				isDeltaDistance,
-				clickAreaId,
+				isDeltaDistanceX,
+				isDeltaDistanceY,
 				doDelta,
 				triggerID,
 				rotate
