@@ -14,7 +14,6 @@ using Fabric.Answers;
 using lannebex;
 using lannebex.domain;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Shop dialog: fills item slots from the configured IAPs on first open, marks owned ones and shows

@@ -97,8 +97,7 @@ public class TAGsManager :  MonoBehaviour {
         private Task InitializeRemoteConfig() {
             // A zero cache expiration asks for fresh values on every call instead of a cached
             // result.
-            Task result = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-            return result;
+            return FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
         }
  
         /// <summary>

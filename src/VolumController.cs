@@ -62,18 +62,18 @@ public class VolumController : MonoBehaviour {
           float x = Mathf.Min(Input.mousePosition.x, finishPoint.GetComponent<RectTransform>().position.x);
           x = Mathf.Max(x, startPoint.GetComponent<RectTransform>().position.x);
           rect.position = new Vector3(x, rect.position.y, rect.position.z);
-          float procent = (x - startPoint.GetComponent<RectTransform>().position.x) / dist;
+          float percent = (x - startPoint.GetComponent<RectTransform>().position.x) / dist;
           // Snaps the ends: below 10% becomes silent and above 95% becomes full. With dist = 200,
           // x offsets under 20 give 0 and over 190 give 1.
-          if (procent < 0.1)
+          if (percent < 0.1)
           {
-            procent = 0;
+            percent = 0;
           }
-          else if (procent > 0.95f)
+          else if (percent > 0.95f)
           {
-            procent = 1;
+            percent = 1;
           }
-          AppController.Instance.SoundVolume = procent;
+          AppController.Instance.SoundVolume = percent;
           AppController.Instance.AudioManager.UpdateVolumes();
           }
           } 
@@ -95,16 +95,16 @@ public class VolumController : MonoBehaviour {
             float x = Mathf.Min(Input.mousePosition.x, finishPoint.GetComponent<RectTransform>().position.x);
             x = Mathf.Max(x, startPoint.GetComponent<RectTransform>().position.x);
             rect.position = new Vector3(x, rect.position.y, rect.position.z);
-          float procent = (x - startPoint.GetComponent<RectTransform>().position.x) / dist;
-          if (procent<0.1)
+          float percent = (x - startPoint.GetComponent<RectTransform>().position.x) / dist;
+          if (percent<0.1)
           {
-            procent=0f;
+            percent=0f;
           }
-          else if (procent>0.95)
+          else if (percent>0.95)
           {
-            procent=1f;
+            percent=1f;
           }
-          AppController.Instance.MusicVolume=procent;
+          AppController.Instance.MusicVolume=percent;
           AppController.Instance.AudioManager.UpdateVolumes();
             }
             } 

@@ -439,7 +439,7 @@ namespace lannebex.domain
             }
         }
 
-        int savedTragetFrameRate = -1;
+        int savedTargetFrameRate = -1;
         float savedFixedDeltaTime = 0.05f;
 
         void Awake()
@@ -696,9 +696,9 @@ namespace lannebex.domain
             // 1 or below (including the initial -1) falls back to 30 fps.
             if (focusStatus)
             {
-                if (savedTragetFrameRate > 1)
+                if (savedTargetFrameRate > 1)
                 {
-                    Application.targetFrameRate = savedTragetFrameRate;
+                    Application.targetFrameRate = savedTargetFrameRate;
                 }
                 else
                 {
@@ -713,7 +713,7 @@ namespace lannebex.domain
                 // The current values must be saved before they are overwritten. Otherwise the
                 // restore on focus would bring back the throttled values (1 fps and the stretched
                 // step).
-                savedTragetFrameRate = Application.targetFrameRate;
+                savedTargetFrameRate = Application.targetFrameRate;
                 Application.targetFrameRate = 1;
 
                 savedFixedDeltaTime = Time.fixedDeltaTime;
@@ -836,30 +836,30 @@ namespace lannebex.domain
             GameObject DialogCanvas = GameObject.Find("DialogCanvas");
             if (null != DialogCanvas)
             {
-                Transform tr = DialogCanvas.transform.Find("Dialog");
-                if (null != tr)
+                Transform suggestDialog = DialogCanvas.transform.Find("Dialog");
+                if (null != suggestDialog)
                 {
-                    if (tr.gameObject.activeSelf)
+                    if (suggestDialog.gameObject.activeSelf)
                     {
-                        tr.gameObject.GetComponent<SuggestDialogManager>().CloseDialog();
+                        suggestDialog.gameObject.GetComponent<SuggestDialogManager>().CloseDialog();
                     }
                 }
 
-                Transform tr2 = DialogCanvas.transform.Find("Shop");
-                if (null != tr2)
+                Transform shopDialog = DialogCanvas.transform.Find("Shop");
+                if (null != shopDialog)
                 {
-                    if (tr2.gameObject.activeSelf)
+                    if (shopDialog.gameObject.activeSelf)
                     {
-                        tr2.gameObject.GetComponent<ShopPanelManager>().CloseDialog();
+                        shopDialog.gameObject.GetComponent<ShopPanelManager>().CloseDialog();
                     }
                 }
 
-                Transform tr3 = DialogCanvas.transform.Find("RateDialog");
-                if (null != tr3)
+                Transform rateDialog = DialogCanvas.transform.Find("RateDialog");
+                if (null != rateDialog)
                 {
-                    if (tr3.gameObject.activeSelf)
+                    if (rateDialog.gameObject.activeSelf)
                     {
-                        tr3.gameObject.GetComponent<RatePanelManager>().CloseDialog();
+                        rateDialog.gameObject.GetComponent<RatePanelManager>().CloseDialog();
                     }
                 }
             }
@@ -1236,8 +1236,7 @@ namespace lannebex.domain
             String MaxPlayedTailKey = "MaxPlayedItemsCount_" + levelNum.ToString();
 
             // -1 means no maximum has been stored for the level.
-            int num = PlayerPrefs.GetInt(MaxPlayedTailKey, -1);
-            return num;
+            return PlayerPrefs.GetInt(MaxPlayedTailKey, -1);
         }
 
         public static int GetPlayedItemsCountForLevel(int levelNum)
@@ -1245,8 +1244,7 @@ namespace lannebex.domain
             String PlayedTailKey = "PlayedItemsCount_" + levelNum.ToString();
 
             // A level with nothing stored reports 0 played items.
-            int num = PlayerPrefs.GetInt(PlayedTailKey, 0);
-            return num;
+            return PlayerPrefs.GetInt(PlayedTailKey, 0);
         }
 
         public static void SetPlayedItemsForLevel(int levelNum, List<String> listOfItemsNames)
@@ -1323,8 +1321,7 @@ namespace lannebex.domain
 
         public static int GetStarsForLevel(int levelNum)
         {
-            int stars = PlayerPrefs.GetInt("Stars_L" + levelNum.ToString());
-            return stars;
+            return PlayerPrefs.GetInt("Stars_L" + levelNum.ToString());
         }
 
         public static bool ShowHintForLevel(string levelName)
