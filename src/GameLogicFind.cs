@@ -535,7 +535,7 @@ public class GameLogicFind : MonoBehaviour
     /// <summary>
     /// Gets square sprite of item by its name.
     /// </summary>
-    /// <returns>The sptite.</returns>
+    /// <returns>The sprite.</returns>
     /// <param name="itemName">Item name.</param>
     public Sprite GetSpriteFromSelectedItemsByItemName(string itemName)
     {

@@ -71,7 +71,7 @@ public class SetupLoadscreenSceneManager : MonoBehaviour
                 /// All locations.
                 XmlNodeList locationsList = mapXmlDoc.GetElementsByTagName("location");
 
-                /// Current lacation.
+                /// Current location.
                 XmlNode location = locationsList[currentLevelIndex];
                 
                 // A location without a script loads the level directly. Because the path stays
@@ -403,7 +403,7 @@ public class SetupLoadscreenSceneManager : MonoBehaviour
             readyGameobject = Instantiate(imagePrefab, startPosition, Quaternion.identity, transform) as GameObject;
         }
 
-        /// Rect transrorm of script element.
+        /// Rect transform of script element.
         RectTransform objectRT = readyGameobject.GetComponent<RectTransform>();
 
         readyGameobject.GetComponent<LoadscreenImageAndTextManager>().startPosition = startPosition;
